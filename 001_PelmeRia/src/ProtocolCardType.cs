@@ -1,0 +1,12 @@
+namespace PelmeRia
+{
+    public enum ProtocolCardType
+    {
+        /// <summary>
+        /// Undefined is 0xFF, not 0, so a default value of 0 is unnamed.
+        /// </summary>
+        MifareClassic = 0x01,
+        Desfire = 0x05,
+        Undefined = 0xFF
+    }
+}

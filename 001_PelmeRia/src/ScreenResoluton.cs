@@ -1,0 +1,18 @@
+namespace PelmeRia
+{
+    public enum ScreenResoluton
+    {
+        /// <summary>
+        /// None is -1, so the resolutions take 0 to 3 in declaration order. Mobile is fixed at 255.
+        /// </summary>
+        None = -1,
+
+        R800x480,
+        R480x272,
+        R1024x600,
+        R400x240,
+
+
+        Mobile = 255,
+    }
+}

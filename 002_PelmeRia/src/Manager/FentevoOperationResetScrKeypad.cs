@@ -1,0 +1,17 @@
+using Fentevo.FentevoLib.Entities;
+using Fentevo.FentevoLib.Errors;
+
+namespace PelmeRia.Manager
+{
+    /// <summary>
+    /// Resets the controller's screen keypad. It takes no arguments.
+    /// </summary>
+    public class FentevoOperationResetScrKeypad : FentevoOperationBase
+    {
+        public override object Do(IFentevoController controller)
+        {
+            controller.ResetScrKeypad();
+            return "Screen keypad reset!";
+        }
+    }
+}
