@@ -415,7 +415,7 @@ namespace PelmeRia.Controllers.V7
                     if (afterTicks > 200000 * 10)
                     {
                         int MiliSecs = (int)(afterTicks / 10000);
-                        logger.LogMessage(DeviceServerMessages.JANTARDEVICEMSG_WARNING_STREAM_READ, "Stream read took more than 200ms on " + stream.ToString() + ". Time=" + MiliSecs + "ms");
+                        logger.LogMessage(DeviceServerMessages.FENTEVODEVICEMSG_WARNING_STREAM_READ, "Stream read took more than 200ms on " + stream.ToString() + ". Time=" + MiliSecs + "ms");
                     }
                 }
                 StatusNumOK++;
