@@ -7,6 +7,9 @@ namespace PelmeRia
     {
         V7,
         V9,
-        ZKProSDK
+        ZKProSDK,
+        ComWithObsoleteSpider,
+        LongComWithObsoleteSpider,
+        btidProtocol
     }
 }

@@ -10,5 +10,7 @@ namespace PelmeRia
         /// </summary>
         Spider = 0,
         Terminal = 1,
+        Controller = 2,
+        ControllerReader = 3,
     }
 }

@@ -20,5 +20,7 @@ namespace PelmeRia
         CardX = 16,  // Move type when receiving a card_X
 
         Break = 17,     // Added here for compatibility with JIdentifyProcess
+        CARD_ACCESS = 18,
+        FINGERPRINT_ACCESS = 19,
     }
 }

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
-using FentevoPanel.Definitions;
 using System;
-using FentevoCommons.Utils;
 using System.Linq;
+using System.Xml.Serialization;
 
 namespace PelmeRia
 {

@@ -13,5 +13,9 @@ namespace PelmeRia
         FingerprintsSweden = 1, // 256 Bit template Type
         Suprema            = 2,  // 384 Bit template Type
         ZKv10              = 3,   // 1008 Bit template Type
+        None               = Undefined,
+        ISO                = 4,
+        JT_TEMPLATE_MORPHO = 5,
+        Raw                = 6,
     }
 }

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using FentevoCommons.Utils;
-using FentevoPanel.Definitions;
 using System.Xml.Serialization;
 using System.Linq;
 

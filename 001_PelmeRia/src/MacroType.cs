@@ -10,5 +10,6 @@ namespace PelmeRia
         Fire = 2,
         TamperA = 3,
         TamperB = 4,
+        Macro_Normal = Normal,
     }
 }

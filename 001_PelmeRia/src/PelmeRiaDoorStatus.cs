@@ -10,6 +10,11 @@ namespace PelmeRia
         /// </summary>
         OPEN = 0,
         CLOSED = 1,
-        UNKNOWN = 2
+        UNKNOWN = 2,
+        Open = OPEN,
+        OPENED = OPEN,
+        Closed = CLOSED,
+        JT_UNKNOWN = UNKNOWN,
+        STATUS_ERROR = 3
     }
 }

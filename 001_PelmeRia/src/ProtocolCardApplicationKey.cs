@@ -10,6 +10,7 @@ namespace PelmeRia
         /// </summary>
         Master = 0x00,
         OSS = 0x01,
-        CPB = 0x02
+        CPB = 0x02,
+        ControlA = 0x03
     }
 }

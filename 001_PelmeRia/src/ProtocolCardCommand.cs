@@ -13,6 +13,16 @@ namespace PelmeRia
         CreateFile,
         BruteForce,
         ChangeKey,
-        DeleteFile
+        DeleteFile,
+        DeleteApplication,
+        /// <summary>
+        /// Names of the commands above as the card code uses them.
+        /// </summary>
+        None = Idle,
+        Read = ReadFile,
+        ReadData = ReadFile,
+        Write = WriteFile,
+        WriteData = WriteFile,
+        Clear = Format
     }
 }

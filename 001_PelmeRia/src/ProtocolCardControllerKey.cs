@@ -14,6 +14,9 @@ namespace PelmeRia
         PRO3Default     = 0x02,
         OSSCurrent      = 0x03,
         OSSOld          = 0x04,
-        OSSDefault      = 0x05
+        OSSDefault      = 0x05,
+        Key3PROCurrent  = PRO3Current,
+        Key3PRODefault  = PRO3Default,
+        Unknown         = 0xFF
     }
 }

@@ -18,6 +18,14 @@ namespace PelmeRia
         CreateApplicationFailed = 0x6D,
         CreateFileFailed        = 0x6E,
         ChangeKeyFailed         = 0x6F,
-        UIDMismatch             = 0x70
+        UIDMismatch             = 0x70,
+        /// <summary>
+        /// Names of the codes above as the card code uses them: a wrong key fails the
+        /// authentication, a content key that does not match fails the content check.
+        /// </summary>
+        Ok                      = NoError,
+        ERR_AUTHENTICATION      = AuthenticationFailed,
+        KeyWrong                = AuthenticationFailed,
+        ReadChecksumError       = ContentError
     }
 }

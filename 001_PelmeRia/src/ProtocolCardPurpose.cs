@@ -7,6 +7,8 @@ namespace PelmeRia
         /// </summary>
         Undefined       = 0,
         User            = 1,
-        Configuration   = 2
+        Configuration   = 2,
+        Configurator    = Configuration,
+        Service         = 3
     }
 }

@@ -9,6 +9,11 @@ namespace PelmeRia
 
         Dissassembly    = 0xFFFD,
         BatteryChange   = 0xFFFE,
-        Service         = 0xFFFF
+        Service         = 0xFFFF,
+        Invalid         = 0xFFFC,
+        None            = Standard,
+        ServiceCard     = Service,
+        BatteryCard     = BatteryChange,
+        ShutdownCard    = Dissassembly
     }
 }

@@ -7,6 +7,10 @@ namespace PelmeRia
         /// </summary>
         MifareClassic = 0x01,
         Desfire = 0x05,
-        Undefined = 0xFF
+        Undefined = 0xFF,
+        Dallas = 0x02,
+        In30 = 0x03,
+        OSS = 0x04,
+        Unknown = Undefined
     }
 }

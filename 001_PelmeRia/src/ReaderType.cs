@@ -45,6 +45,30 @@ namespace PelmeRia
         /// Finger_Zk is used by the ZK row in the device catalogue.
         /// </summary>
         Finger_Zk = 24,
-        PopulusF_reader = 25// Reader FPF
+        PopulusF_reader = 25,// Reader FPF
+        /// <summary>
+        /// The same types as the parameter templates spell them.
+        /// </summary>
+        Wiegand_custom = wiegand_custom,
+        RexF_Reader = RexF_reader,
+        Card = 26,
+        CardPIN = 27,
+        DiscoveryLine = 28,
+        Fentevo = 29,
+        FingerRfidHidprox = 30,
+        FingerRfidIclass = 31,
+        FingerRfidMifare = 32,
+        Finger_ZK9 = 33,
+        IP_Reader = 34,
+        KeypadCard = 35,
+        PP = 36,
+        PassThroughSecureControl61 = 37,
+        Proximity = 38,
+        RS232CSN26 = 39,
+        Rex_F = 40,
+        UID = 41,
+        UID34 = 42,
+        WeigandCSN26 = 43,
+        Wiegand50K = 44
     }
 }

@@ -14,5 +14,13 @@ namespace PelmeRia
 
 
         Mobile = 255,
+        /// <summary>
+        /// No screen, under the names the keypad code uses; Medium and HighLandscape are the
+        /// 800x480 and 1024x600 screens.
+        /// </summary>
+        Undefined = None,
+        undefined = None,
+        Medium = R800x480,
+        HighLandscape = R1024x600,
     }
 }

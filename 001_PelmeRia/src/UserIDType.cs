@@ -13,5 +13,8 @@ namespace PelmeRia
         KeypadCode = 5,
         MobileID = 6,
         FingerID = 7,
+        CARD2 = 2,
+        PROTO = 3,
+        FINGER = FingerID,
     }
 }

@@ -53,6 +53,11 @@ namespace PelmeRia
 
         }
 
+        public FentevoByteTableItem(int pAddress, String pType, int pLength) : this(pAddress, pType, pLength, 0xFF)
+        {
+
+        }
+
         /// <summary>
         /// Set by FentevoByteTable.Add from the table's own flag, so any value assigned before
         /// adding the item is overwritten.

@@ -1,6 +1,5 @@
 using System;
 using System.Net.Sockets;
-using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Logger;
 using System.Collections.Generic;
 using System.Collections.Concurrent;

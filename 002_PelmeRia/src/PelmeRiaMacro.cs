@@ -1,6 +1,5 @@
 using System;
 
-using Fentevo.FentevoLib;
 
 namespace PelmeRia
 {

@@ -1,4 +1,3 @@
-using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Definitions;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System;
 using Fentevo.FentevoLib.Logger;
-using PelmeRia.Manager;
 using TimeZone = System.TimeZoneInfo;
 
 namespace PelmeRia.Controllers

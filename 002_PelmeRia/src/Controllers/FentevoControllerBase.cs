@@ -13,10 +13,6 @@ using System.Drawing.Imaging;
 
 
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLib;
-using Fentevo.FentevoLib.Helpers;
-using Fentevo.FentevoLib.Exceptions;
-using Fentevo.FentevoLib.Events;
 using Fentevo.FentevoLib.Locale;
 using Fentevo.FentevoLib.Utils;
 using PelmeRia.Controllers.V7;
@@ -1002,26 +998,26 @@ namespace PelmeRia.Controllers
             {
                 // enable spider mode manually
                 int offset = FentevoV9Definitions.OFFSET_SYSTEM_SETUP_FLAGS + 2; // flags saved in 3rd Flags byte
-                byte[] data = this.MemoryRead(FentevoSDKV9.SDKV9TableM.Settings, offset, 1, 5, null);
+                byte[] flags = this.MemoryRead(FentevoSDKV9.SDKV9TableM.Settings, offset, 1, 5, null);
                 // If the read fails or returns the wrong length, the flag is left unchanged
                 // without any error.
-                if (data != null && data.Length == 1)
+                if (flags != null && flags.Length == 1)
                 {
                     // Bit 0x20 of the third flags byte is spider mode. 0x40 in the same byte is
                     // 3PRO protection mode.
-                    data[0] = spiderModeEnabled ? (byte)(data[0] | 0x20) : (byte)(data[0] & ~0x20);
-                    this.MemoryWrite(FentevoSDKV9.SDKV9TableM.Settings, offset, data);
+                    flags[0] = spiderModeEnabled ? (byte)(flags[0] | 0x20) : (byte)(flags[0] & ~0x20);
+                    this.MemoryWrite(FentevoSDKV9.SDKV9TableM.Settings, offset, flags);
                 }
             }
 
             if (buzzerFound)
             {
-                byte[] data = this.MemoryRead(FentevoSDKV9.SDKV9TableM.Settings, FentevoV9Definitions.OFFSET_SYSTEM_SETUP_FLAGS, 1, 5, null);
-                if (data != null && data.Length == 1)
+                byte[] flags = this.MemoryRead(FentevoSDKV9.SDKV9TableM.Settings, FentevoV9Definitions.OFFSET_SYSTEM_SETUP_FLAGS, 1, 5, null);
+                if (flags != null && flags.Length == 1)
                 {
                     // Bit 0x01 of the first flags byte is the buzzer.
-                    data[0] = buzzer ? (byte)(data[0] | 0x01) : (byte)(data[0] & ~0x01);
-                    this.MemoryWrite(FentevoSDKV9.SDKV9TableM.Settings, FentevoV9Definitions.OFFSET_SYSTEM_SETUP_FLAGS, data);
+                    flags[0] = buzzer ? (byte)(flags[0] | 0x01) : (byte)(flags[0] & ~0x01);
+                    this.MemoryWrite(FentevoSDKV9.SDKV9TableM.Settings, FentevoV9Definitions.OFFSET_SYSTEM_SETUP_FLAGS, flags);
                 }
             }
 
@@ -1032,11 +1028,11 @@ namespace PelmeRia.Controllers
             {
                 // Reader 1's invert setting lives at byte 6 of the reader block, in bit 0x01.
                 int offset = FentevoV9Definitions.OFFSET_SYSTEM_SETUP_READERS + 6;
-                byte[] data = this.MemoryRead(FentevoSDKV9.SDKV9TableM.Settings, offset, 1, 5, null);
-                if (data != null && data.Length == 1)
+                byte[] flags = this.MemoryRead(FentevoSDKV9.SDKV9TableM.Settings, offset, 1, 5, null);
+                if (flags != null && flags.Length == 1)
                 {
-                    data[0] = (byte)(invertReader1 ? (byte)((byte)(data[0]) | 0x01) : (byte)((byte)(data[0]) & 0xFE));
-                    this.MemoryWrite(FentevoSDKV9.SDKV9TableM.Settings, offset, data);
+                    flags[0] = (byte)(invertReader1 ? (byte)((byte)(flags[0]) | 0x01) : (byte)((byte)(flags[0]) & 0xFE));
+                    this.MemoryWrite(FentevoSDKV9.SDKV9TableM.Settings, offset, flags);
                 }
             }
 
@@ -1046,23 +1042,23 @@ namespace PelmeRia.Controllers
             if (pro3ModeFound)
             {
                 int offset = FentevoV9Definitions.OFFSET_SYSTEM_SETUP_FLAGS + 2; // flags saved in 3rd Flags byte
-                byte[] data = this.MemoryRead(FentevoSDKV9.SDKV9TableM.Settings, offset, 1, 5, null);
-                if (data != null && data.Length == 1)
+                byte[] flags = this.MemoryRead(FentevoSDKV9.SDKV9TableM.Settings, offset, 1, 5, null);
+                if (flags != null && flags.Length == 1)
                 {
-                    data[0] = pro3protmode ? (byte)(data[0] | 0x40) : (byte)(data[0] & ~0x40);
-                    this.MemoryWrite(FentevoSDKV9.SDKV9TableM.Settings, offset, data);
+                    flags[0] = pro3protmode ? (byte)(flags[0] | 0x40) : (byte)(flags[0] & ~0x40);
+                    this.MemoryWrite(FentevoSDKV9.SDKV9TableM.Settings, offset, flags);
                 }
             }
 
             if (useIf3ProFailsFound)
             {
                 int offset = FentevoV9Definitions.OFFSET_SYSTEM_SETUP_FLAGS + 3; // flags saved in 4th Flags byte
-                byte[] data = this.MemoryRead(FentevoSDKV9.SDKV9TableM.Settings, offset, 1, 5, null);
-                if (data != null && data.Length == 1)
+                byte[] flags = this.MemoryRead(FentevoSDKV9.SDKV9TableM.Settings, offset, 1, 5, null);
+                if (flags != null && flags.Length == 1)
                 {
                     // Bit 0x02 of the fourth flags byte is the serial fallback when 3PRO fails.
-                    data[0] = pro3protSerial ? (byte)(data[0] | 0x02) : (byte)(data[0] & ~0x02);
-                    this.MemoryWrite(FentevoSDKV9.SDKV9TableM.Settings, offset, data);
+                    flags[0] = pro3protSerial ? (byte)(flags[0] | 0x02) : (byte)(flags[0] & ~0x02);
+                    this.MemoryWrite(FentevoSDKV9.SDKV9TableM.Settings, offset, flags);
                 }
             }
 
@@ -1070,11 +1066,11 @@ namespace PelmeRia.Controllers
             {
                 // The V7-disable flag is bit 0x10 at byte 44 of the fixed block.
                 int offset = FentevoV9Definitions.OFFSET_SYSTEM_SETUP_FIXED + 44;
-                byte[] data = this.MemoryRead(FentevoSDKV9.SDKV9TableM.Settings, offset, 1, 5, null);
-                if (data != null && data.Length == 1)
+                byte[] flags = this.MemoryRead(FentevoSDKV9.SDKV9TableM.Settings, offset, 1, 5, null);
+                if (flags != null && flags.Length == 1)
                 {
-                    data[0] = disableV7 ? (byte)(data[0] | (byte)0x10) : (byte)((~(byte)0x10) & data[0]);
-                    this.MemoryWrite(FentevoSDKV9.SDKV9TableM.Settings, offset, data);
+                    flags[0] = disableV7 ? (byte)(flags[0] | (byte)0x10) : (byte)((~(byte)0x10) & flags[0]);
+                    this.MemoryWrite(FentevoSDKV9.SDKV9TableM.Settings, offset, flags);
                 }
             }
 

@@ -5,12 +5,6 @@ namespace PelmeRia.Manager
     using System.Collections.Generic;
 
     using PelmeRia;
-    using PelmeRia.Communication;
-    using PelmeRia.Controllers;
-    using PelmeRia.Exceptions;
-    using PelmeRia.Pipeline;
-    using PelmeRia.Protocol;
-    using PelmeRia.Definitions;
 
     using Fentevo.FentevoLib.Logger;
     #endregion

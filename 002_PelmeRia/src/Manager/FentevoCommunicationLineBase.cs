@@ -5,8 +5,6 @@ using System.Threading;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FingerCardManager.Utilities;
-using Fentevo.FentevoLib;
 
 namespace PelmeRia.Manager
 {

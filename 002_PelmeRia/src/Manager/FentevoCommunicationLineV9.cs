@@ -6,12 +6,6 @@ namespace PelmeRia.Manager
     using System.Linq;
 
     using PelmeRia;
-    using PelmeRia.Communication;
-    using PelmeRia.Controllers;
-    using PelmeRia.Exceptions;
-    using PelmeRia.Pipeline;
-    using PelmeRia.Protocol;
-    using PelmeRia.Definitions;
 
     using FentevoSDKV9;
 

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Timers;
 using System.Collections.Concurrent;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FingerCardManager.Utilities;
-using Fentevo.FentevoLib;
 
 namespace PelmeRia.Manager
 {

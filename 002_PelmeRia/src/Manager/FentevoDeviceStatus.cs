@@ -3,12 +3,7 @@ namespace PelmeRia.Manager
     using System;
     using System.Collections.Concurrent;
 
-    using PelmeRia.Communication;
-    using PelmeRia.Pipeline;
-    using PelmeRia.Exceptions;
-    using PelmeRia.Controllers;
 
-    using Fentevo.FentevoLib.Logger;
 
     using System.Xml;
     using System.Xml.Serialization;

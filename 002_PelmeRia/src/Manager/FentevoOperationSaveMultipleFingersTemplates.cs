@@ -1,7 +1,5 @@
-using Fentevo.FentevoLib.Entities;
-using Fentevo.FentevoLib.Errors;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.FentevoLib.Utils.OperationProgress;
+using static Fentevo.FentevoLib.Utils.OperationProgress;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,4 @@
-using Fentevo.FentevoLib.Entities;
-using Fentevo.FentevoLib.Errors;
-using Fentevo.FentevoLib.Utils.OperationProgress;
+using static Fentevo.FentevoLib.Utils.OperationProgress;
 
 namespace PelmeRia.Manager
 {

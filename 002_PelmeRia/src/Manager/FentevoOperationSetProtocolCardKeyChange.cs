@@ -1,5 +1,3 @@
-using Fentevo.FentevoLib.Entities;
-using Fentevo.FentevoLib.Errors;
 
 namespace PelmeRia.Manager
 {

@@ -1,5 +1,3 @@
-using Fentevo.FentevoLib.Entities;
-using Fentevo.FentevoLib.Errors;
 using System.Collections.Generic;
 
 namespace PelmeRia.Manager

@@ -7,13 +7,7 @@ namespace PelmeRia.Manager
     using System.Net.Sockets;
     using System.Security.Cryptography;
 
-    using PelmeRia.Communication;
-    using PelmeRia.Controllers;
-    using PelmeRia.Exceptions;
-    using PelmeRia.Definitions;
 
-    using Fentevo.FentevoLib.Logger;
-    using Fentevo.FentevoLib.Time;
 
     using System.Xml;
     using System.Xml.Serialization;

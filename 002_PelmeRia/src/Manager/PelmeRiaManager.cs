@@ -1,6 +1,5 @@
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;
-using PelmeRia;
 using PelmeRia.Controllers.StandaloneReader;
 using PelmeRia.Controllers.V7;
 using PelmeRia.Controllers.V9;

@@ -4,7 +4,6 @@ using System.Text;
 using System.Net;
 
 
-using Fentevo.FentevoLib.ComProtocol;
 using Fentevo.FentevoLib.Logger;
 
 
@@ -14,7 +13,6 @@ using System.Collections.Specialized;
 using System.Reflection;
 using System.Net.Configuration;
 
-using PelmeRia.Controllers.FaceAPI;
 
 namespace PelmeRia.Controllers.FaceAPI
 {

@@ -5,9 +5,7 @@ using System.Reflection;
 
 using System.Drawing;
 
-using PelmeRia;
 
-using Fentevo;
 using PelmeRia.Manager;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;

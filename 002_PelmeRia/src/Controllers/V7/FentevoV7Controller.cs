@@ -5,14 +5,10 @@ using System.Text;
 using System.IO;
 using System.Net;
 using PelmeRia.Controllers.V9;
-using PelmeRia.Controllers.Base;
-using PelmeRia.Controllers.V7;
 using FentevoSDKV9;
 using System.Globalization;
 using System.Text.RegularExpressions;
-using Fentevo.FentevoLib.Security;
 using Fentevo.FentevoLib.Utils;
-using FentevoLib;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Locale;
 using PelmeRia.Manager;
@@ -439,7 +435,7 @@ namespace PelmeRia.Controllers.V7
 				System.Threading.Thread.Sleep(2000);
 
 				// receive all controllers IP address
-				List<byte> reply = _Command.ReceiveFindResponses(_CommunicationStream);
+				byte[] reply = _Command.ReceiveFindResponses(_CommunicationStream);
 				foreach (byte addr in reply)
 				{
 					System.Console.WriteLine("Address is " + addr);
@@ -2344,7 +2340,7 @@ namespace PelmeRia.Controllers.V7
 			_Definitions.DefDisplayMemory.SetValue("BuzzerPause", (byte)displayData.BuzzerPause);
 			bool unicode = InitSettings.Get("EnableUnicode", true) == "true";
 
-			byte[] text = displayData.GetBytes(connectedControllerDescriptor, unicode);
+			byte[] text = displayData.GetBytes(connectedControllerDescriptor, unicode, CommunicationProtocol.V7);
 
 			_Definitions.DefDisplayMemory.SetValue("Text", text);
 

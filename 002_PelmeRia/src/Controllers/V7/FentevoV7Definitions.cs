@@ -1,5 +1,4 @@
 using System;
-using PelmeRia.Data;
 using PelmeRia.Controllers.V9;
 
 namespace PelmeRia.Controllers.V7

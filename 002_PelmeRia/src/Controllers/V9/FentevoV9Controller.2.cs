@@ -1,15 +1,8 @@
-using FTD2XX_NET;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLib.Utils;
-using PelmeRia.Definitions;
-using PelmeRia.Definitions.EventData;
-using PelmeRia.Definitions.Operations;
-using PelmeRia.Definitions.Properties.V9;
 using FentevoSDKV9;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Management;
 
 namespace PelmeRia.Controllers.V9
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO.Ports;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.FentevoLib;
 
 namespace PelmeRia.Controllers.V9
 {

@@ -1,15 +1,11 @@
 using System;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLib.Utils;
 using System.Collections.Generic;
 using FentevoSDKV9;
 using System.Threading;
 using System.Diagnostics;
-using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Locale;
 using System.Linq;
-using Fentevo.FentevoLib.Exceptions;
-using PelmeRia;
 using System.IO;
 using System.Text;
 
@@ -539,7 +535,7 @@ namespace PelmeRia.Controllers.V9
         /// <param name="offset">The address inside the table</param>
         /// <param name="length">The length to read</param>
         /// <param name="retry">The number of retrys</param>
-        public byte[] MemoryPacketRead(SDKV9TableM table, int offset, int length, int retry, int timeout, ushort atr)
+        public byte[] MemoryPacketRead(SDKV9TableM table, int offset, int length, int retry, int timeout, ushort atr = 0)
         {
             byte[] rep = null;
             if (length > MAX_PACKET_LEN)
@@ -660,7 +656,7 @@ namespace PelmeRia.Controllers.V9
         /// <param name="memory">The data to write</param>
         /// <param name="offset">The write address</param>
         /// <param name="retry">The retry count</param>
-        public void MemoryPacketWrite(SDKV9TableM table, uint offset, byte[] memory, int retry, ushort atr)
+        public void MemoryPacketWrite(SDKV9TableM table, uint offset, byte[] memory, int retry, ushort atr = 0)
         {
             int rc = SDKV9ErrorsM.UnknownError;
             do

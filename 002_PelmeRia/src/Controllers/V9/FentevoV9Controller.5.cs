@@ -1,21 +1,13 @@
 using System;
 using System.Collections.Generic;
-using PelmeRia.Controllers.V2;
 using PelmeRia.Controllers.V7;
-using Fentevo.FiscalSystem.Definitions.POSHelpers;
 using System.Data;
 using System.Linq;
 using System.Text;
 using System.Threading;
-using Fentevo.FentevoLib;
-using Fentevo.FentevoLib.Configuration;
-using Fentevo.FentevoLib.Definitions.API.Server;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;
-using PelmeRia.Classes;
-using PelmeRia.Helpers;
 using FentevoSDKV9;
-using FentevoSDKWrapper;
 using LogMessageType = Fentevo.FentevoLib.Logger.Message;
 
 namespace PelmeRia.Controllers.V9

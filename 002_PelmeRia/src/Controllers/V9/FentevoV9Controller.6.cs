@@ -8,12 +8,8 @@ using Fentevo.FentevoLib.Utils;
 using FentevoSDKV9;
 using System.Threading;
 using System.Threading.Tasks;
-using FentevoSDKV9.Helpers;
 using System.Security.Cryptography;
 
-using Fentevo.FentevoLib;
-using Fentevo.FentevoLib.Definitions;
-using PelmeRiaDefinitions;
 
 namespace PelmeRia.Controllers.V9 {
   public partial class FentevoV9Controller : FentevoControllerBase {
@@ -57,7 +53,7 @@ namespace PelmeRia.Controllers.V9 {
           operationProgress.ExitCode = 0;
 
         } catch(Exception e) {
-          Log(Message.Error, "Error uploading file: " + e.Message + "\n" + e.InnerException, "FileUpload");
+          Log(Message.Error, "Error uploading file: " + e.Message + "\n" + e.InnerException, "FileUpload", DeviceId);
 
           operationProgress.ProgressMessages.Add("FILE_UPLOAD_ERROR");
           operationProgress.Progress = 100;
@@ -159,7 +155,7 @@ namespace PelmeRia.Controllers.V9 {
       MemoryPacketWrite(SDKV9TableM.EEPROM, (uint)keypadModelAddress, new byte[] { 1 }, NumInternalRetries);
       MemoryPacketWrite(SDKV9TableM.EEPROM, (uint)keypadChangedAddress, new byte[] { 9 }, NumInternalRetries);
 
-      Commit();
+      Commit(false);
     }
 
     /// <summary>
@@ -607,7 +603,7 @@ namespace PelmeRia.Controllers.V9 {
 
       int deviceTypeAddress = _Definitions.DefSystem.GetAddressOf("DeviceType");
 
-      MemoryPacketWrite(SDKV9TableM.EEPROM, (uint)deviceTypeAddress, new byte[] { (byte)deviceType });
+      MemoryPacketWrite(SDKV9TableM.EEPROM, (uint)deviceTypeAddress, new byte[] { (byte)deviceType }, NumInternalRetries);
     }
 
     private void ResetKey(string keyword) {

@@ -5,15 +5,6 @@ using System.Text.RegularExpressions;
 #if !COMPACT_FRAMEWORK
 using System.IO.Ports;
 #endif
-using Fentevo.FentevoLib;
-using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLib.Utils;
-using PelmeRia.Definitions;
-using PelmeRia.Controllers;
-using PelmeRia.Protocols;
-using PelmeRia.Protocols.CommandStack;
-using PelmeRia.Controllers.V9;
-using FentevoModem;
 
 #if COMPACT_FRAMEWORK
 using PelmeRia.Definitions.Devices;
@@ -117,7 +108,7 @@ namespace PelmeRia.Controllers.V9
             Buffer.BlockCopy(keyOSSCurrent, 0, data, addressKeyOSSCurrent, keyOSSCurrent.Length);
             Buffer.BlockCopy(keyOSSOld, 0, data, addressKeyOSSOld, keyOSSOld.Length);
             Buffer.BlockCopy(keyOSSDefault, 0, data, addressKeyOSSDefault, keyOSSDefault.Length);
-            MemoryPacketReWrite(FentevoSDKV9.SDKV9TableM.CrdKey, (uint)addressKey3PROCurrent, data, NumInternalRetries, true);
+            MemoryPacketReWrite(FentevoSDKV9.SDKV9TableM.CrdKey, (uint)addressKey3PROCurrent, data, NumInternalRetries, true, false);
 
             SetKey("KeyThirdParty", keyThirdParty);
         }

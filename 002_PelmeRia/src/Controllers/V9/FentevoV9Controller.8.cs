@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PelmeRia.Definitions;
-using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.FentevoLib.Service.Common;
 using FentevoSDKV9;
 
 namespace PelmeRia.Controllers.V9
@@ -18,7 +15,7 @@ namespace PelmeRia.Controllers.V9
         /// <summary>
         /// Maximum packet data length
         /// </summary>
-        private const int MAX_PACKET_LEN = 232;
+        private int MAX_PACKET_LEN = 232;
         /// <summary>
         /// Event length
         /// </summary>
@@ -809,7 +806,7 @@ namespace PelmeRia.Controllers.V9
         {
             Log(Fentevo.FentevoLib.Logger.Message.HardwareDebug, "GetSensorData IN", "GetSensorData", this.DeviceId, 10, null);
             PelmeRiaSensorData sd = new PelmeRiaSensorData();
-            int dataLoc = getTableCurrentRecord(table, _Definitions.DefSensorRecord.GetRecordSize());
+            int dataLoc = getTableCurrentRecord((SDKV9TableM)table, _Definitions.DefSensorRecord.GetRecordSize());
 
             // An uninitialized table returns an empty PelmeRiaSensorData rather than null. This is
             // unlike the offset case below.
@@ -841,7 +838,7 @@ namespace PelmeRia.Controllers.V9
             }
 
             byte[] sensorData = MemoryRead(
-                table,
+                (SDKV9TableM)table,
                 dataLoc,
                 _Definitions.DefSensorRecord.GetRecordSize(),
                 null,

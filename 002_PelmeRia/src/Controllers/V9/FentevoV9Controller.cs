@@ -4,13 +4,10 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 
-using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;
-using PelmeRia.Definitions;
 using PelmeRia.Manager;
 using FentevoSDKV9;
-using Fentevo.FentevoLib;
 
 
 namespace PelmeRia.Controllers.V9

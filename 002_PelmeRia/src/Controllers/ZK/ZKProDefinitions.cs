@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PelmeRia.Controllers.V7;
-using System.Management;
 
 namespace PelmeRia.Controllers.ZK
 {

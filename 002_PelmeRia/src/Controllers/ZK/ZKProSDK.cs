@@ -7,16 +7,12 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Net.NetworkInformation;
-using System.Management;
 using System.Net.Sockets;
 using System.Threading;
 
-using Fentevo.FentevoLib;
-using PelmeRia;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;
 
-using zkemkeeper;
 #endregion Includes
 
 

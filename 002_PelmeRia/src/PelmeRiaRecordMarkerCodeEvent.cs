@@ -1,0 +1,11 @@
+namespace PelmeRia
+{
+    /// <summary>
+    /// Event codes of an event record. A granted access is a passage, the same code as
+    /// EventId.Pass.
+    /// </summary>
+    public enum PelmeRiaRecordMarkerCodeEvent
+    {
+        EventOnGranted = EventId.Pass
+    }
+}
