@@ -6,6 +6,6 @@ namespace PelmeRia
     /// </summary>
     public enum PelmeRiaRecordMarkerCodeEvent
     {
-        EventOnGranted = EventId.Pass
+        EventOnGranted = (int)EventId.Pass
     }
 }
