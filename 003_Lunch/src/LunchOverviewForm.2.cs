@@ -1,33 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using System.Windows.Forms;
 using Fentevo.Domain;
-using Lunch.LunchManager;
-using Fentevo.Global;
-using Fentevo.Reservations;
-using Fentevo.Domain.Stornos;
-using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Translations;
-using GemBox.Spreadsheet;
-using Fentevo.Domain.AutoSettler;
 using System.IO;
-using System.Drawing.Imaging;
-using Fentevo.FentevoLib.PaymentCards;
-using Fentevo.Domain.Analytics;
 using System.Diagnostics;
-using Fentevo.Application;
-using Fentevo.Domain.WalletPrints;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.Lunch;
 using Fentevo.Domain.Lunch;
-using Fentevo.Domain.Lunch.Printing;
-using Fentevo.Printing;
 using Fentevo.Application.Reports.Lunch;
-using Fentevo.Domain.Retengura;
-using Fentevo.Application.Reports;
-using Fentevo.Application.Reports.Transactions;
 
 namespace Lunch
 {

@@ -24,10 +24,10 @@ namespace Lunch
                 string selectedPlace = dgvMenus.Rows[rowIndex].Cells[2].Value.ToString();
                 string selectedInterval = dgvMenus.Rows[rowIndex].Cells[3].Value.ToString();
                 string price = dgvMenus.Rows[rowIndex].Cells[6].Value.ToString();
-                int priceSeparatorIndex = price.IndexOf(",");
-                // The price cell is assumed to use a comma as decimal separator; the text is cut
+                int priceSeparatorIndex = price.IndexOf(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+                // The price cell shows the current culture's decimal separator; the text is cut
                 // two characters after it before parsing. Example: "12,50 €" gives "12,50", parsed
-                // as 12.50 under a comma culture. With no comma, IndexOf returns -1, so only the
+                // as 12.50 under a comma culture. With no separator, IndexOf returns -1, so only the
                 // first two characters are kept.
                 decimal newPrice = decimal.Parse(price.Substring(0, priceSeparatorIndex + 3));
 
@@ -142,9 +142,9 @@ namespace Lunch
                 tbMenuDescription.Text = Menu;
 
                 string price = dgvMenus.Rows[rowIndex].Cells[6].Value.ToString();
-                int priceSeparatorIndex = price.IndexOf(",");
+                int priceSeparatorIndex = price.IndexOf(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                 // The price text is trimmed the same way as in the copy handler: two characters
-                // after the first comma, so "8,90 EUR" becomes "8,90".
+                // after the decimal separator, so "8,90 EUR" becomes "8,90".
                 decimal selectedPrice = decimal.Parse(price.Substring(0, priceSeparatorIndex + 3));
                 nudMenuPrice.Value = selectedPrice;
 

@@ -3,16 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using System.Security.Cryptography;
 using System.IO;
-using Fentevo.Application;
-using Fentevo.FentevoLib.Logger;
 using Fentevo.Domain;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain.Lunch;
 using Fentevo.Application.Repositories.Lunch;
 using System.Diagnostics;
-using System.Linq.Expressions;
 using Fentevo.Application.Reports;
 using Message = Fentevo.FentevoLib.Logger.Message;
 

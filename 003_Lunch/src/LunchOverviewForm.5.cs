@@ -1,18 +1,16 @@
-using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Jantar.Domain;
-using Jantar.Domain.Lunch;
-using Jantar.Application.Repositories.Lunch;
-using Jantar.Application.Repositories;
-using Jantar.Application.Reports.Lunch;
-using Jantar.Application.Reports;
-using Jantar.JantarLib.Logger;
-using Jantar.JantarLib.Definitions;
-using Jantar.JantarLib.Translations;
+using Fentevo.Domain;
+using Fentevo.Domain.Lunch;
+using Fentevo.Application.Repositories.Lunch;
+using Fentevo.Application.Repositories;
+using Fentevo.Application.Reports.Lunch;
+using Fentevo.Application.Reports;
+using Fentevo.FentevoLib.Definitions;
+using Fentevo.FentevoLib.Translations;
 using System.Diagnostics;
 
 namespace Lunch
@@ -522,9 +520,9 @@ namespace Lunch
                 String fileName = report.GenerateReport(dtpDateFromReport.Value, dtpDateToReport.Value, reportPlaceIntervalId, cbReportUsersIndex, reportUserIds, chbReportsUseSubdepartments.Checked, supplierId, chbDetailedView.Checked, fileFormat, false, reportUsers);
 
                 // The generator returns only a file name. The file is expected under the user's
-                // Documents folder in Jantar\Lunch reports. Process.Start opens it with the
+                // Documents folder in Fentevo\Lunch reports. Process.Start opens it with the
                 // program associated with its extension.
-                fileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Jantar", "Lunch reports", fileName);
+                fileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Fentevo", "Lunch reports", fileName);
                 Process.Start(fileName);
             }
             catch (Exception ex)
@@ -569,7 +567,7 @@ namespace Lunch
             {
                 // The user sees a translated message, while the log keeps the exception details.
                 MessageBox.Show(TranslationManager.Translate("lunch_error_while_editing_lunch", "Error while editing lunch menu", language), error, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                log.LogMessage(Jantar.JantarLib.Logger.Message.Error, "Error while editing lunch", ex);
+                log.LogMessage(Fentevo.FentevoLib.Logger.Message.Error, "Error while editing lunch", ex);
             }
         }
     }

@@ -1,11 +1,8 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using Fentevo.Application;
 using Fentevo.Domain;
-using Fentevo.FentevoLib;
 using Fentevo.Domain.Lunch;
-using GemBox.Spreadsheet;
 
 namespace Lunch
 {
@@ -40,11 +37,11 @@ namespace Lunch
             tbMenuDescription.Text = lunchDesc;
 
             string price = dgvMenus.Rows[modifiedMenuRow].Cells[6].Value.ToString();  // poljubljen karton zaradi vejice             
-            int tempPrice = price.IndexOf(",");
-            // Keeps the text up to two characters after the first comma, so "55,00 x" becomes
-            // "55,00". The price cell must contain a comma followed by at least two characters, or
-            // Substring throws. decimal.Parse then uses the current culture, so the comma must be
-            // its decimal separator.
+            int tempPrice = price.IndexOf(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+            // Keeps the text up to two characters after the current culture's decimal separator,
+            // so "55,00 x" becomes "55,00". The price cell must contain the separator followed by
+            // at least two characters, or Substring throws. decimal.Parse then uses the current
+            // culture too.
             decimal parsedPrice = decimal.Parse(price.Substring(0, tempPrice + 3));
             nudMenuPrice.Value = parsedPrice; // := 55,00
 

@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Jantar.Domain.Lunch;
+using Fentevo.Domain.Lunch;
 using System.Linq;
-using Jantar.Domain;
-using Jantar.Application.Repositories;
-using Jantar.Application.Repositories.Lunch;
-using Jantar.JantarLib.Translations;
-using Jantar.JantarLib;
+using Fentevo.Domain;
+using Fentevo.Application.Repositories;
+using Fentevo.Application.Repositories.Lunch;
+using Fentevo.FentevoLib.Translations;
 
 namespace Lunch
 {
@@ -35,6 +34,7 @@ namespace Lunch
         private int numberOfDepartments = 0;
         private Operation MenuOperation;
         private int selectedMenuIndex;
+        private Fentevo.FentevoLib.Logger.IMessageLog log = Fentevo.FentevoLib.Logger.MessageLogFactory.GetMessageLogger(typeof(LunchOverviewForm));
         public string language = "en";
         private String chooseSupplier = "Choose a supplier";
         private String chooseLocation = "Choose a location";
