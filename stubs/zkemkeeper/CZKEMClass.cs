@@ -1,10 +1,9 @@
-// Stand-in for zkemkeeper.CZKEMClass, the ZK terminal SDK (a COM component on Windows). The
-// terminal is simulated in process: what is written to it (users, their time zones and templates,
-// time slots, clock, display lines) is kept here and read back from here. Connect_Net connects
-// only to a terminal simulated at that address; until terminal stand-ins exist (the ZK terminals'
-// issue), none is, so it fails and every other call answers "not connected".
+// Stand-in for zkemkeeper.CZKEMClass, the ZK terminal SDK (a COM component on Windows). One object
+// is one connection: Connect_Net joins the terminal simulated at that host and port (ZKTerminal's
+// registry; an address with no terminal refuses), and every other call reads or changes that
+// terminal's users, cards, templates, time-zone slots, logs, clock and display. What happens at the
+// terminal comes back through the events below. Errors are kept for GetLastError.
 using System;
-using System.Collections.Generic;
 
 namespace zkemkeeper
 {
@@ -16,23 +15,10 @@ namespace zkemkeeper
         public const int ErrorNoTerminal = -2;
         public const int ErrorNoData = -3;
 
-        private bool connected;
+        private ZKTerminal terminal;
         private int lastError;
-        private string host;
-        private int port;
-
-        private readonly Dictionary<int, string[]> users = new Dictionary<int, string[]>();
-        private readonly Dictionary<int, string> userTimeZones = new Dictionary<int, string>();
-        private readonly Dictionary<int, int> verifyStyles = new Dictionary<int, int>();
-        private readonly Dictionary<string, string> templates = new Dictionary<string, string>();
-        private readonly Dictionary<int, string> timeSlots = new Dictionary<int, string>();
-        private readonly List<string> attendanceLogs = new List<string>();
-        private readonly string[] lcd = new string[4];
-        private string cardNumber = "";
-        private bool clockEnabled = true;
-        private TimeSpan clockOffset = TimeSpan.Zero;
-        private int enrollUser = -1;
-        private int enrollFinger = -1;
+        /// <summary>Card number set by SetStrCardNumber for the next SetUserInfo.</summary>
+        private string stagedCard = "";
 
         public event Action<int> OnHIDNum;
         public event Action<int> OnVerify;
@@ -46,19 +32,37 @@ namespace zkemkeeper
         public event Action<int, int, int, int, int, int, int, int, int, int> OnAttTransaction;
         public event Action<string, int, int, int, int, int, int, int, int, int, int> OnAttTransactionEx;
 
+        internal void RaiseHIDNum(int card) { OnHIDNum?.Invoke(card); }
+        internal void RaiseVerify(int userId) { OnVerify?.Invoke(userId); }
+        internal void RaiseKeyPress(int key) { OnKeyPress?.Invoke(key); }
+        internal void RaiseAttTransactionEx(string enrollNumber, int isInValid, int attState, int verifyMethod, int year, int month, int day, int hour, int minute, int second, int workCode)
+        {
+            OnAttTransactionEx?.Invoke(enrollNumber, isInValid, attState, verifyMethod, year, month, day, hour, minute, second, workCode);
+        }
+
         public bool Connect_Net(string ip, int port)
         {
-            host = ip;
-            this.port = port;
-            // No terminal is simulated at any address yet.
-            connected = false;
-            lastError = ErrorNoTerminal;
-            return connected;
+            Disconnect();
+            ZKTerminal found = ZKTerminal.Find(ip, port);
+            if (found == null)
+            {
+                lastError = ErrorNoTerminal;
+                return false;
+            }
+            lock (found.Locker) found.Clients.Add(this);
+            terminal = found;
+            lastError = ErrorNone;
+            return true;
         }
 
         public void Disconnect()
         {
-            connected = false;
+            ZKTerminal t = terminal;
+            terminal = null;
+            if (t != null)
+            {
+                lock (t.Locker) t.Clients.Remove(this);
+            }
         }
 
         public bool GetLastError(ref int errorCode)
@@ -67,26 +71,43 @@ namespace zkemkeeper
             return true;
         }
 
-        private bool Ready()
+        /// <summary>
+        /// Runs a call on the connected terminal under its lock; without a connection it fails with
+        /// ErrorNotConnected. The call itself sets lastError where it fails.
+        /// </summary>
+        private bool Call(Func<ZKTerminal, bool> action)
         {
-            lastError = connected ? ErrorNone : ErrorNotConnected;
-            return connected;
+            ZKTerminal t = terminal;
+            lastError = t == null ? ErrorNotConnected : ErrorNone;
+            if (t == null) return false;
+            lock (t.Locker) return action(t);
+        }
+
+        private bool Fail(int error)
+        {
+            lastError = error;
+            return false;
+        }
+
+        private bool WithUser(int enrollNumber, Action<ZKTerminal.User> action)
+        {
+            return Call(t =>
+            {
+                ZKTerminal.User user;
+                if (!t.Users.TryGetValue(enrollNumber, out user)) return Fail(ErrorNoData);
+                action(user);
+                return true;
+            });
         }
 
         public bool StartIdentify()
         {
-            if (!Ready()) return false;
-            enrollUser = -1;
-            enrollFinger = -1;
-            return true;
+            return Call(t => { t.EnrollUser = -1; t.EnrollFinger = -1; return true; });
         }
 
         public bool StartEnroll(int userId, int fingerId)
         {
-            if (!Ready()) return false;
-            enrollUser = userId;
-            enrollFinger = fingerId;
-            return true;
+            return Call(t => { t.EnrollUser = userId; t.EnrollFinger = fingerId; return true; });
         }
 
         public bool CancelOperation()
@@ -94,110 +115,110 @@ namespace zkemkeeper
             return StartIdentify();
         }
 
+        /// <summary>Flags: 1 attendance log, 2 fingerprint templates, 5 user info.</summary>
         public bool ClearData(int machineNumber, int dataFlag)
         {
-            if (!Ready()) return false;
-            switch (dataFlag)
+            return Call(t =>
             {
-                case 1: attendanceLogs.Clear(); break;
-                case 2: templates.Clear(); break;
-                case 5: users.Clear(); userTimeZones.Clear(); verifyStyles.Clear(); templates.Clear(); break;
-                default: lastError = ErrorNoData; return false;
-            }
-            return true;
+                switch (dataFlag)
+                {
+                    case 1: t.AttendanceLog.Clear(); return true;
+                    case 2: t.Templates.Clear(); return true;
+                    case 5: t.Users.Clear(); return true;
+                    default: return Fail(ErrorNoData);
+                }
+            });
         }
 
+        /// <summary>Creates or updates the user; the card set by SetStrCardNumber goes with it.</summary>
         public bool SetUserInfo(int machineNumber, int enrollNumber, string name, string password, int privilege, bool enabled)
         {
-            if (!Ready()) return false;
-            users[enrollNumber] = new[] { name, password, privilege.ToString(), enabled.ToString() };
-            return true;
+            return Call(t =>
+            {
+                ZKTerminal.User user;
+                if (!t.Users.TryGetValue(enrollNumber, out user)) t.Users[enrollNumber] = user = new ZKTerminal.User();
+                user.Name = name;
+                user.Password = password;
+                user.Privilege = privilege;
+                user.Enabled = enabled;
+                user.Card = stagedCard;
+                stagedCard = "";
+                return true;
+            });
         }
 
         public bool SetUserInfoEx(int machineNumber, int enrollNumber, int verifyStyle, ref byte reserved)
         {
-            if (!Ready()) return false;
-            verifyStyles[enrollNumber] = verifyStyle;
-            return true;
+            return WithUser(enrollNumber, u => u.VerifyStyle = verifyStyle);
         }
 
         public bool SetUserTZStr(int machineNumber, int enrollNumber, string timeZones)
         {
-            if (!Ready()) return false;
-            userTimeZones[enrollNumber] = timeZones;
-            return true;
+            return WithUser(enrollNumber, u => u.TimeZones = timeZones);
         }
 
         public bool SetStrCardNumber(string cardNumber)
         {
-            if (!Ready()) return false;
-            this.cardNumber = cardNumber;
-            return true;
+            return Call(t => { stagedCard = cardNumber; return true; });
         }
 
         public bool SetUserTmpExStr(int machineNumber, string enrollNumber, int fingerIndex, int flag, string tmpData)
         {
-            if (!Ready()) return false;
-            templates[enrollNumber + "/" + fingerIndex] = tmpData;
-            return true;
+            return Call(t =>
+            {
+                int user;
+                if (!int.TryParse(enrollNumber, out user) || !t.Users.ContainsKey(user)) return Fail(ErrorNoData);
+                t.Templates[user + "/" + fingerIndex] = new ZKTerminal.Template { Flag = flag, Data = tmpData };
+                return true;
+            });
         }
 
         public bool GetUserTmpExStr(int machineNumber, string enrollNumber, int fingerIndex, out int flag, out string tmpData, out int tmpLength)
         {
-            flag = 0;
-            tmpData = "";
-            tmpLength = 0;
-            if (!Ready()) return false;
-            if (!templates.TryGetValue(enrollNumber + "/" + fingerIndex, out tmpData))
-            {
-                tmpData = "";
-                lastError = ErrorNoData;
-                return false;
-            }
-            flag = 1;
+            ZKTerminal.Template template = null;
+            bool found = Call(t => t.Templates.TryGetValue(enrollNumber + "/" + fingerIndex, out template) || Fail(ErrorNoData));
+            flag = found ? template.Flag : 0;
+            tmpData = found ? template.Data : "";
             tmpLength = tmpData.Length;
-            return true;
+            return found;
         }
 
+        /// <summary>With no such template there is nothing to do: false, with error 0.</summary>
         public bool DelUserTmp(int machineNumber, int enrollNumber, int fingerIndex)
         {
-            if (!Ready()) return false;
-            if (templates.Remove(enrollNumber + "/" + fingerIndex)) return true;
-            lastError = ErrorNoData;
-            return false;
+            return Call(t => t.Templates.Remove(enrollNumber + "/" + fingerIndex));
         }
 
         public bool SetTZInfo(int machineNumber, int tzIndex, string tz)
         {
-            if (!Ready()) return false;
-            timeSlots[tzIndex] = tz;
-            return true;
+            return Call(t => { t.TimeSlots[tzIndex] = tz; return true; });
         }
 
         public bool SetDeviceTime2(int machineNumber, int year, int month, int day, int hour, int minute, int second)
         {
-            if (!Ready()) return false;
-            clockOffset = new DateTime(year, month, day, hour, minute, second) - DateTime.Now;
-            return true;
+            return Call(t => { t.SetClock(new DateTime(year, month, day, hour, minute, second)); return true; });
         }
 
+        /// <summary>Info 2 is the terminal's machine number; it holds no other info.</summary>
         public bool GetDeviceInfo(int machineNumber, int info, ref int value)
         {
-            if (!Ready()) return false;
-            // Info 2: the number of enrolled users.
-            if (info != 2)
+            int result = 0;
+            bool ok = Call(t =>
             {
-                lastError = ErrorNoData;
-                return false;
-            }
-            value = users.Count;
-            return true;
+                if (info != 2) return Fail(ErrorNoData);
+                result = t.MachineNumber;
+                return true;
+            });
+            if (ok) value = result;
+            return ok;
         }
 
         public bool GetFirmwareVersion(int machineNumber, ref string version)
         {
-            if (!Ready()) return false;
-            return true;
+            string result = null;
+            bool ok = Call(t => { result = t.FirmwareVersion; return true; });
+            if (ok) version = result;
+            return ok;
         }
 
         public bool GetSDKVersion(ref string version)
@@ -208,43 +229,41 @@ namespace zkemkeeper
 
         public bool GetSerialNumber(int machineNumber, out string serialNumber)
         {
-            serialNumber = "";
-            if (!Ready()) return false;
-            serialNumber = host + ":" + port;
-            return true;
+            string result = "";
+            bool ok = Call(t => { result = t.SerialNumber; return true; });
+            serialNumber = result;
+            return ok;
         }
 
+        /// <summary>The terminal restarts: every connection to it is dropped.</summary>
         public bool RestartDevice(int machineNumber)
         {
-            if (!Ready()) return false;
-            connected = false;
-            return true;
+            return Call(t =>
+            {
+                foreach (CZKEMClass client in t.Clients) client.terminal = null;
+                t.Clients.Clear();
+                return true;
+            });
         }
 
         public bool ClearLCD()
         {
-            if (!Ready()) return false;
-            for (int i = 0; i < lcd.Length; i++) lcd[i] = "";
-            return true;
+            return Call(t => { for (int i = 0; i < t.Display.Length; i++) t.Display[i] = ""; return true; });
         }
 
         public bool WriteLCD(int row, int column, string text)
         {
-            if (!Ready()) return false;
-            if (row < 0 || row >= lcd.Length)
+            return Call(t =>
             {
-                lastError = ErrorNoData;
-                return false;
-            }
-            lcd[row] = (lcd[row] ?? "").PadRight(column).Substring(0, column) + text;
-            return true;
+                if (row < 0 || row >= t.Display.Length) return Fail(ErrorNoData);
+                t.Display[row] = t.Display[row].PadRight(column).Substring(0, column) + text;
+                return true;
+            });
         }
 
         public bool EnableClock(int enabled)
         {
-            if (!Ready()) return false;
-            clockEnabled = enabled != 0;
-            return true;
+            return Call(t => { t.ClockShown = enabled != 0; return true; });
         }
     }
 }

@@ -587,6 +587,7 @@ namespace PelmeRia.Controllers.ZK
         private void CreatePendingEvent(int userReferenceId, EventId eventId, DateTime eventTime)
         {
 			Log(Message.INFO, "IN", "CreatePendingEvent", 10);
+			pendingEvent = new FentevoEvent();
 			pendingEvent.UserReferenceId = userReferenceId;
             // controller
             pendingEvent.ControllerId = Id;
