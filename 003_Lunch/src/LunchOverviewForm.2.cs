@@ -137,10 +137,22 @@ namespace Lunch
                                 break;
                         }
                     }
+                    // The line's from/to times name the interval (its StartMin/StopMin); the menu is
+                    // stored for the first place whose timetable has that interval, else not at all.
+                    Interval txtInterval = lunchIntervals.FirstOrDefault(i => i.StartMin == lunchMenu.TimeFrom.Hour * 60 + lunchMenu.TimeFrom.Minute && i.StopMin == lunchMenu.TimeTo.Hour * 60 + lunchMenu.TimeTo.Minute);
+                    Place txtPlace = txtInterval == null ? null : lunchPlaces.FirstOrDefault(p => LocationData.Any(ld => ld.PlaceId == p.Id && lunchLocationIntervals.Any(lli => lli.TimetableId == ld.TimetableId && lli.IntervalId == txtInterval.Id)));
+                    if (txtPlace != null)
+                    {
+                        lunchMenu.PlaceId = txtPlace.Id;
+                        lunchMenu.IntervalId = txtInterval.Id;
+                        lunchMenu.Title = "";
+                        LunchMenuRepository.AddLunchMenu(lunchMenu);
+                    }
                     lunchMenus.Add(lunchMenu);
                 }
             }
             sr.Close();
+            UpdateMenus();
         }
 
         private void cbLocationChanges_SelectedIndexChanged(object sender, EventArgs e)

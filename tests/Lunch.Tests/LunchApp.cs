@@ -30,7 +30,13 @@ namespace Lunch.Tests
 
         public LunchApp(bool isSuperHero = true, int supplierId = -1, string dataFile = null, string culture = "en-GB")
         {
+            // The desktop shell: xdg-open does nothing visible here, and stubs/shell stands in for explorer.exe.
             Environment.SetEnvironmentVariable("BROWSER", "true");
+            string stubs = AppDomain.CurrentDomain.BaseDirectory;
+            while (stubs != null && !Directory.Exists(Path.Combine(stubs, "stubs", "shell")))
+                stubs = Path.GetDirectoryName(stubs.TrimEnd(Path.DirectorySeparatorChar));
+            if (stubs != null && !Environment.GetEnvironmentVariable("PATH").Contains(Path.Combine(stubs, "stubs", "shell")))
+                Environment.SetEnvironmentVariable("PATH", Path.Combine(stubs, "stubs", "shell") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
             this.culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = new CultureInfo(culture);
             DataFile = dataFile ?? Path.Combine(Path.GetTempPath(), "lunch-test-" + Guid.NewGuid().ToString("N") + ".xml");
