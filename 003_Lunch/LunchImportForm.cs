@@ -124,7 +124,7 @@ namespace Lunch
                 return true;
             if (cell.CellType == CellType.Numeric)
             {
-                price = (decimal)cell.NumericCellValue;
+                price = (decimal)cell.NumericCellValue + 0.00m;
                 return true;
             }
             string text = cell.ToString().Replace("€", "").Trim();
