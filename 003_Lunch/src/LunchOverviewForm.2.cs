@@ -509,10 +509,10 @@ namespace Lunch
                 LunchOrdersReport report = new LunchOrdersReport();
                 string path = report.GenerateReport(dtpDateFromReport.Value, dtpDateToReport.Value, plInt, usersSelectionIndex, users, chbReportsUseSubdepartments.Checked, sid, chbDetailedView.Checked, chbShowLunchSummary.Checked, fileFormat, false, reportUser);
                 // The report generator returns a file name. The file is expected in
-                // Documents\Fentevo\Lunch reports, and Process.Start opens it with the program
-                // associated with its extension.
+                // Documents\Fentevo\Lunch reports, and the shell (explorer.exe) opens it with the
+                // program associated with its extension.
                 path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Fentevo", "Lunch reports", path);
-                Process.Start(path);
+                Process.Start("explorer.exe", path);
             }
             catch (Exception exc)
             {
@@ -576,7 +576,7 @@ namespace Lunch
                 // The lunch status combo box order must match the LunchReportStatus enum.
                 string path = report.GenerateReport(dtpDateFromReport.Value, dtpDateToReport.Value, plInt, usersSelectionIndex, users, chbReportsUseSubdepartments.Checked, sid, chbDetailedView.Checked, fileFormat, (Fentevo.Domain.Lunch.LunchUserSelectedMeal.LunchReportStatus)cbbReportLunchStatus.SelectedIndex, false, reportUser);
                 path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Fentevo", "Lunch reports", path);
-                Process.Start(path);
+                Process.Start("explorer.exe", path);
             }
             catch (Exception exc)
             {

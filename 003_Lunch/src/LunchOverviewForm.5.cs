@@ -520,10 +520,10 @@ namespace Lunch
                 String fileName = report.GenerateReport(dtpDateFromReport.Value, dtpDateToReport.Value, reportPlaceIntervalId, cbReportUsersIndex, reportUserIds, chbReportsUseSubdepartments.Checked, supplierId, chbDetailedView.Checked, fileFormat, false, reportUsers);
 
                 // The generator returns only a file name. The file is expected under the user's
-                // Documents folder in Fentevo\Lunch reports. Process.Start opens it with the
-                // program associated with its extension.
+                // Documents folder in Fentevo\Lunch reports. The shell (explorer.exe) opens it with
+                // the program associated with its extension.
                 fileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Fentevo", "Lunch reports", fileName);
-                Process.Start(fileName);
+                Process.Start("explorer.exe", fileName);
             }
             catch (Exception ex)
             {

@@ -34,8 +34,8 @@ namespace Lunch.Tests
                         Assert.Equal(1, PdfReader.Open(files[0], PdfDocumentOpenMode.Import).PageCount);
                     else
                         Assert.Contains(ReportFiles.Read(files[0]), row => row.SequenceEqual(expectedRow));
-                    // Opening the file goes to the desktop shell, which Mono here does not reach (see the report).
-                    Assert.All(app.Messages, m => Assert.Contains("Error while generating report", m));
+                    // Opening the file goes to the desktop shell (stubs/shell/explorer.exe): no error.
+                    Assert.Empty(app.Messages);
                     File.Delete(files[0]);
                 }
             }
