@@ -1,27 +1,22 @@
 // Stand-in for FentevoSDKV9.SDKCommunicationLineM, the V9 controller SDK's communication line
-// (RS485 over TCP or a serial port). The line is simulated in process: it keeps the addresses
-// attached to it, whether it is open, and the data of the last reply. Only controllers simulated
-// behind the line answer; until device stand-ins are attached to a line (the V9 controllers'
-// issue), no controller answers and every device call reports NoOrBadReply, as the SDK does for an
-// address nobody answers on.
+// (RS485 over TCP or a serial port), simulated in process: no socket or port is opened. The line
+// reaches the simulated devices that SDKV9Devices puts on it (by "host:port" or by port name), at
+// the addresses attached to it. A call answers from the device's state; the data of the last reply
+// is kept for GetReplyData. Packets are keyed: the line uses its own key (32 zero bytes when none
+// is given, a key of 1..32 bytes padded with zeros) and a device answers only when that equals the
+// communication key in its key table, so a line with a wrong key gets no reply.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace FentevoSDKV9
 {
     public class SDKCommunicationLineM : IDisposable
     {
         private readonly int commLineId;
-        private readonly string host;
-        private readonly ushort port;
-        private readonly string comPort;
-        private readonly uint baudRate;
-        private readonly byte parity;
-        private readonly byte stopBits;
+        private readonly string line;
         private readonly ushort timeout;
-        private readonly bool spider;
         private readonly byte[] commKey;
-        private readonly bool serial;
 
         private readonly HashSet<byte> attached = new HashSet<byte>();
         private byte[] replyData = new byte[0];
@@ -35,11 +30,9 @@ namespace FentevoSDKV9
         public SDKCommunicationLineM(int commLineId, string host, ushort port, ushort timeout, bool spider, byte[] commKey)
         {
             this.commLineId = commLineId;
-            this.host = host;
-            this.port = port;
+            line = SDKV9Devices.LineName(host, port);
             this.timeout = timeout;
-            this.spider = spider;
-            this.commKey = commKey;
+            this.commKey = Key(commKey);
             connected = true;
         }
 
@@ -51,14 +44,22 @@ namespace FentevoSDKV9
         public SDKCommunicationLineM(int commLineId, string comPort, uint baudRate, byte parity, byte stopBits, ushort timeout, byte[] commKey)
         {
             this.commLineId = commLineId;
-            this.comPort = comPort;
-            this.baudRate = baudRate;
-            this.parity = parity;
-            this.stopBits = stopBits;
+            line = comPort;
             this.timeout = timeout;
-            this.commKey = commKey;
-            serial = true;
+            this.commKey = Key(commKey);
             connected = true;
+        }
+
+        /// <summary>The key the line encrypts with, or null when the key given has a wrong length.</summary>
+        private static byte[] Key(byte[] key)
+        {
+            if (key == null)
+                return new byte[32];
+            if (key.Length == 0 || key.Length > 32)
+                return null;
+            byte[] padded = new byte[32];
+            Array.Copy(key, padded, key.Length);
+            return padded;
         }
 
         public bool IsConnected()
@@ -85,27 +86,45 @@ namespace FentevoSDKV9
 
         public int AddController(byte address)
         {
-            return attached.Add(address) ? SDKV9ErrorsM.Success : SDKV9ErrorsM.ControllerAlreadyAttached;
-        }
-
-        public void ChangeControllerAddress(byte address, byte newAddress, bool protocolReader, byte param)
-        {
-            if (attached.Remove(address))
+            lock (SDKV9Devices.Sync)
             {
-                attached.Add(newAddress);
+                return attached.Add(address) ? SDKV9ErrorsM.Success : SDKV9ErrorsM.ControllerAlreadyAttached;
             }
         }
 
-        /// <summary>Pings the line; the reply data are the addresses of the controllers that answered.</summary>
+        /// <summary>
+        /// Moves the controller to a new address: only on the line when localOnly is set (the device
+        /// already took it, as after factory defaults), else the device is told to take it.
+        /// </summary>
+        public void ChangeControllerAddress(byte address, byte newAddress, bool localOnly, byte param)
+        {
+            lock (SDKV9Devices.Sync)
+            {
+                SDKV9Device device;
+                if (!localOnly && Answer(address, out device) == SDKV9ErrorsM.Success && SDKV9Devices.Get(line, newAddress) == null)
+                {
+                    device.ChangeAddress(newAddress);
+                }
+                if (attached.Remove(address))
+                {
+                    attached.Add(newAddress);
+                }
+            }
+        }
+
+        /// <summary>Pings the line; the reply data are the addresses of the devices that answered.</summary>
         public int Ping()
         {
-            if (!connected)
+            lock (SDKV9Devices.Sync)
             {
-                return SDKV9ErrorsM.CommunicationNotConnected;
+                replyData = new byte[0];
+                if (!connected)
+                    return SDKV9ErrorsM.CommunicationNotConnected;
+                if (commKey == null)
+                    return SDKV9ErrorsM.WrongCommKeyLenght;
+                replyData = SDKV9Devices.Addresses(line).Where(a => SDKV9Devices.Get(line, a).CommKey.SequenceEqual(commKey)).ToArray();
+                return replyData.Length;
             }
-            List<byte> answered = new List<byte>();
-            replyData = answered.ToArray();
-            return replyData.Length;
         }
 
         public int PingProtocolReaders(byte address)
@@ -116,9 +135,12 @@ namespace FentevoSDKV9
         /// <summary>The first length bytes of the last reply.</summary>
         public byte[] GetReplyData(int length)
         {
-            byte[] result = new byte[Math.Max(0, Math.Min(length, replyData.Length))];
-            Array.Copy(replyData, result, result.Length);
-            return result;
+            lock (SDKV9Devices.Sync)
+            {
+                byte[] result = new byte[Math.Max(0, Math.Min(length, replyData.Length))];
+                Array.Copy(replyData, result, result.Length);
+                return result;
+            }
         }
 
         public int ReadTable(byte address, SDKV9TableM table, int offset, int length, int attributes, byte param)
@@ -128,57 +150,94 @@ namespace FentevoSDKV9
 
         public int ReadTable(byte address, SDKV9TableM table, uint offset, uint length, ushort attributes, byte param, uint accessKey)
         {
-            return Answer(address);
+            lock (SDKV9Devices.Sync)
+            {
+                SDKV9Device device;
+                int result = Answer(address, out device);
+                return result < 0 ? result : device.Read((int)table, offset, length, attributes, out replyData);
+            }
         }
 
         public int WriteTable(byte address, SDKV9TableM table, uint offset, uint length, byte[] data, ushort attributes, byte param, uint accessKey)
         {
-            return Answer(address);
+            lock (SDKV9Devices.Sync)
+            {
+                SDKV9Device device;
+                int result = Answer(address, out device);
+                return result < 0 ? result : device.Write((int)table, offset, length, data);
+            }
         }
 
         public int ReWriteTable(byte address, SDKV9TableM table, uint offset, uint length, byte[] data, ushort attributes, byte param)
         {
-            return Answer(address);
+            return WriteTable(address, table, offset, length, data, attributes, param, 0);
         }
 
         public int ClearTable(byte address, SDKV9TableM table, byte param)
         {
-            return Answer(address);
+            lock (SDKV9Devices.Sync)
+            {
+                SDKV9Device device;
+                int result = Answer(address, out device);
+                return result < 0 ? result : device.Clear((int)table);
+            }
         }
 
         public int ExecuteFunction(byte address, byte reader, SDKV9FunctionsM function, byte param)
         {
-            return Answer(address);
+            lock (SDKV9Devices.Sync)
+            {
+                SDKV9Device device;
+                int result = Answer(address, out device);
+                return result < 0 ? result : device.Execute(reader, (byte)function);
+            }
         }
 
         public int FindCardInTable(byte address, uint cardNumber)
         {
-            return Answer(address);
+            lock (SDKV9Devices.Sync)
+            {
+                SDKV9Device device;
+                int result = Answer(address, out device);
+                return result < 0 ? result : device.FindCard(cardNumber);
+            }
         }
 
+        /// <summary>1 when the device armed by a push read has events waiting, else 0.</summary>
         public int CheckForWakeUp(byte address)
         {
-            return Answer(address);
+            lock (SDKV9Devices.Sync)
+            {
+                SDKV9Device device;
+                int result = Answer(address, out device);
+                return result < 0 ? result : device.CheckForWakeUp();
+            }
         }
 
         public int SendKeepAlive(byte address)
         {
-            return Answer(address);
+            lock (SDKV9Devices.Sync)
+            {
+                SDKV9Device device;
+                return Answer(address, out device);
+            }
         }
 
-        /// <summary>The result of a call to a controller: no controller is simulated behind the line yet.</summary>
-        private int Answer(byte address)
+        /// <summary>Whether the device at the address gets the packet and replies.</summary>
+        private int Answer(byte address, out SDKV9Device device)
         {
             replyData = new byte[0];
+            device = null;
             if (!connected)
-            {
                 return SDKV9ErrorsM.CommunicationNotConnected;
-            }
+            if (commKey == null)
+                return SDKV9ErrorsM.WrongCommKeyLenght;
             if (!attached.Contains(address))
-            {
                 return SDKV9ErrorsM.NoControllerWithAddress;
-            }
-            return SDKV9ErrorsM.NoOrBadReply;
+            device = SDKV9Devices.Get(line, address);
+            if (device == null || !device.CommKey.SequenceEqual(commKey))
+                return SDKV9ErrorsM.NoOrBadReply;
+            return SDKV9ErrorsM.Success;
         }
     }
 }
