@@ -671,7 +671,7 @@ namespace PelmeRia
             {
                 int bt = (i - f) * 8;
                 int d = 0;
-                if (s < bt)
+                if (bt < s)
                     d = s;
 
                 int c = count - readcount;

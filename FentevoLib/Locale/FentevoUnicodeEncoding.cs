@@ -4,8 +4,9 @@ namespace Fentevo.FentevoLib.Locale
 {
     /// <summary>
     /// Text as the devices take it. GetBytes/GetString: UTF-16 little-endian, two bytes per
-    /// character, as read back per 16-bit unit. GetFentevoBytes: the byte-oriented Unicode form of
-    /// the older firmware, UTF-8.
+    /// character, as the V9-capable firmware reads it. GetFentevoBytes: the same UTF-16 in the
+    /// big-endian byte order of the older V7 firmware (whose words are all big-endian), for the
+    /// texts and display of a V7 controller with Unicode enabled.
     /// </summary>
     public class FentevoUnicodeEncoding : UnicodeEncoding
     {
@@ -16,7 +17,7 @@ namespace Fentevo.FentevoLib.Locale
 
         public byte[] GetFentevoBytes(string s)
         {
-            return new UTF8Encoding(false).GetBytes(s);
+            return new UnicodeEncoding(true, false).GetBytes(s);
         }
     }
 }

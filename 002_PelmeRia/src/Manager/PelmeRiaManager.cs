@@ -164,8 +164,18 @@ namespace PelmeRia.Manager
 
                 #region Standalone Card Reader
                 case "StandaloneReader":
-                    // Unlike the other types, this branch never creates a communication line, so a
-                    // matching line must already exist for these parameters.
+                    // A reader without a matching line gets a V7 stream line of its own.
+                    if (cl == null)
+                    {
+                        parameters.Add("CommunicationLineId", GetNextCommLineId().ToString());
+                        cl = new FentevoCommunicationLine(parameters);
+
+                        if (CommLines.TryAdd(cl.GetCommLineId(), cl))
+                        {
+                            cl.StartOperationProcessing();
+                        }
+                    }
+
                     if (cc == null)
                     {
                         FentevoStandaloneReaderController cont = new FentevoStandaloneReaderController(id);
@@ -572,7 +582,7 @@ namespace PelmeRia.Manager
             FentevoV7Controller controller = new FentevoV7Controller(1);
             FentevoData parameters = new FentevoData();
             parameters.Add("Transport", commLine.Transport);
-            parameters.Add("Address", "0");
+            parameters.Add("Address", "1");
             if (commLine.Transport == "Socket")
             {
                 parameters.Add("Host", commLine.IP);

@@ -7,6 +7,7 @@ using System.Drawing;
 
 
 using PelmeRia.Manager;
+using PelmeRia.Controllers.V7;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;
 using System.Xml.Serialization;
@@ -64,6 +65,13 @@ namespace PelmeRia.Controllers.StandaloneReader
         private byte _Address = 1;
         private int ComDelay = 0;
         private int CommunicationTimeout = 60;
+
+        /// <summary>
+        /// Memory and fingerprint calls go to the reader in V7 memory packets.
+        /// </summary>
+        private FentevoV7Command _Command = new FentevoV7Command();
+        private FentevoV7Definitions _Definitions = new FentevoV7Definitions();
+        private static int MAX_PACKET_LEN = 128;
 
 
 
@@ -371,27 +379,41 @@ namespace PelmeRia.Controllers.StandaloneReader
 
         public byte[] MemoryRead(int address, int length)
         {
-            return null;
+            return MemoryRead(address, length, 3);
         }
 
+        /// <summary>
+        /// Reads in packets of at most MAX_PACKET_LEN bytes, as the V7 controller does: 1024
+        /// bytes take 8 packets.
+        /// </summary>
         public byte[] MemoryRead(int address, int length, int retry)
         {
-            return null;
+            List<byte> data = new List<byte>();
+            for (int i = 0; i < length; i += MAX_PACKET_LEN)
+                data.AddRange(MemoryPacketRead(address + i, Math.Min(MAX_PACKET_LEN, length - i), retry));
+            return data.ToArray();
         }
 
         public void MemoryWrite(int address, byte[] memory)
         {
-
+            for (int i = 0; i < memory.Length; i += MAX_PACKET_LEN)
+                MemoryPacketWrite(address + i, FentevoByteTable.GetSubArray(memory, i, Math.Min(MAX_PACKET_LEN, memory.Length - i)));
         }
 
         private byte[] MemoryPacketRead(int address, int length)
         {
-            return null;
+            return MemoryPacketRead(address, length, 3);
         }
         private byte[] MemoryPacketRead(int address, int length, int retry)
         {
+            _Definitions.DefMemoryPacketRead.NewRecord();
+            _Definitions.DefMemoryPacketRead.SetValue("Const", 6);
+            _Definitions.DefMemoryPacketRead.SetValue("A2", address / 65536);
+            _Definitions.DefMemoryPacketRead.SetValue("A1", (address % 65536) / 256);
+            _Definitions.DefMemoryPacketRead.SetValue("A0", address % 256);
+            _Definitions.DefMemoryPacketRead.SetValue("Length", length);
 
-            return null;
+            return SendPacket(_Definitions.DefMemoryPacketRead.GetRecord(), retry);
         }
 
         private void MemoryPacketWrite(int address, byte[] memory)
@@ -401,7 +423,37 @@ namespace PelmeRia.Controllers.StandaloneReader
 
         private void MemoryPacketWrite(int address, byte[] memory, int retry)
         {
+            _Definitions.DefMemoryPacketRead.NewRecord();
+            _Definitions.DefMemoryPacketRead.SetValue("Const", 5);
+            _Definitions.DefMemoryPacketRead.SetValue("A2", address / 65536);
+            _Definitions.DefMemoryPacketRead.SetValue("A1", (address % 65536) / 256);
+            _Definitions.DefMemoryPacketRead.SetValue("A0", address % 256);
+            _Definitions.DefMemoryPacketRead.SetValue("Length", memory.Length);
+            _Definitions.DefMemoryPacketRead.SetValue("Data", memory);
 
+            SendPacket(_Definitions.DefMemoryPacketRead.GetRecord(), retry);
+        }
+
+        /// <summary>
+        /// Sends one V7 packet to the reader's address and returns the reply data; retry counts the
+        /// extra attempts, and the last failure is thrown.
+        /// </summary>
+        private byte[] SendPacket(byte[] packet, int retry)
+        {
+            while (true)
+            {
+                try
+                {
+                    _Command.Build(_Address, packet);
+                    _Command.SendAndReceive(_CommunicationStream, CommunicationTimeout);
+                    return _Command.GetReplyData();
+                }
+                catch (Exception)
+                {
+                    if (--retry < 0) throw;
+                    System.Threading.Thread.Sleep(WaitTimeBeforeInternalRetry);
+                }
+            }
         }
 
         public void WriteTexts(List<string> texts, OperationProgress.OnProgress callbackOnOperationProgress = null, bool sendTables = false)
@@ -810,7 +862,7 @@ namespace PelmeRia.Controllers.StandaloneReader
                 do
                 {
                     System.Threading.Thread.Sleep(RexF_waitTime);
-                    fpResult = MemoryRead(0x48080, RexF_fpDefSize);
+                    fpResult = MemoryRead(0x48000, RexF_fpDefSize);
                 } while (getFingerprintSettingValue(RexF_SettingFlags.ReadTemplate, fpResult[0]));
                 byte[] fpData = new byte[0];
                 if (!getFingerprintSettingValue(RexF_SettingFlags.FingerError, fpResult[0]))
@@ -837,7 +889,7 @@ namespace PelmeRia.Controllers.StandaloneReader
                 fpSetting[0] = 0;
                 MemoryWrite(0x48000, fpSetting);
                 MemoryWrite(0x48004, getBytes(position));
-                MemoryWrite(0x48000, append);
+                MemoryWrite(0x48080, append);
 
                 fpSetting[0] = 0;
                 fpSetting[0] = setFingerprintSetting(true, RexF_SettingFlags.WriteTemplate, fpSetting[0]);
