@@ -102,6 +102,7 @@ namespace PelmeRia.Controllers.V9 {
         operationProgress.ProgressMessages = new List<string>();
         try {
 
+          MemoryWrite(SDKV9TableM.EEPROM, address, data, 0, callbackOnOperationProgress, operationProgress);
 
         } catch(Exception e) {
 
@@ -151,7 +152,7 @@ namespace PelmeRia.Controllers.V9 {
       SetScrKeypad(ScreenResoluton.Undefined, null, null, null, null, null, 0, 0x808060, 0x00FF00, 0xA0A0A0, false);
 
       int keypadModelAddress = _Definitions.DefSystem.GetAddressOf("KeypadModel");
-      int keypadChangedAddress = _Definitions.DefFixed.GetAddressOf("KeypadChanged");
+      int keypadChangedAddress = FentevoV9Definitions.OFFSET_SYSTEM_SETUP_FIXED + _Definitions.DefFixed.GetAddressOf("KeypadChanged");
       MemoryPacketWrite(SDKV9TableM.EEPROM, (uint)keypadModelAddress, new byte[] { 1 }, NumInternalRetries);
       MemoryPacketWrite(SDKV9TableM.EEPROM, (uint)keypadChangedAddress, new byte[] { 9 }, NumInternalRetries);
 
