@@ -34,9 +34,11 @@ namespace FentevoSDKV9
         public byte Address { get; private set; }
         public string Model { get; private set; }
         public int MemoryCapacity { get; private set; }
+        /// <summary>Factory values, written at factory defaults (once by the constructor, again by function 39).</summary>
         public byte[] MacAddress = { 0x0C, 0x04, 0x00, 0x00, 0x00, 0x00 };
         public byte DeviceType = 4;
         public byte FactoryAddress = 255;
+        /// <summary>Minutes between two measurement slots of a new measurement record.</summary>
         public int MeasureInterval = 15;
         /// <summary>Tables the device refuses (answers ProtectedTable).</summary>
         public readonly HashSet<SDKV9TableM> Refused = new HashSet<SDKV9TableM>();
