@@ -185,14 +185,17 @@ namespace PelmeRia.Tests
             int id = manager.AddController(0, "V7", Line("Socket"));
             device.Write(USERS, User(1001, 1).Concat(User(70000, 2)).ToArray());
 
-            var op = Run(id, new FentevoOperationSetGlobalAntiPassBackDirection(new List<string> { "1001", "70000" }, 2));
-            Assert.Equal(FentevoOperationBase.STATUS_OK, op.Status);
-            Assert.Equal(2, device.Read(USERS + 4, 1)[0]);
-            Assert.Equal(2, device.Read(USERS + 15, 1)[0]);
+            var valid = Run(id, new FentevoOperationSetCardValidDate("1001", new DateTime(2025, 3, 14)));
+            var direction = Run(id, new FentevoOperationSetGlobalAntiPassBackDirection(new List<string> { "70000" }, 2));
+            var missing = Run(id, new FentevoOperationSetCardValidDate("5", new DateTime(2025, 3, 14)));
 
-            var missing = Run(id, new FentevoOperationSetGlobalAntiPassBackDirection(new List<string> { "5" }, 1));
+            // 14 March 2025 packed 0x326E with date validation on; anti-passback status 2.
+            Assert.Equal(FentevoOperationBase.STATUS_OK, valid.Status);
+            Assert.Equal(new byte[] { 0x80, 0, 0, 0x32, 0x6E }, device.Read(USERS + 4, 5));
+            Assert.Equal(FentevoOperationBase.STATUS_OK, direction.Status);
+            Assert.Equal(2, device.Read(USERS + 15, 1)[0]);
             Assert.Equal(FentevoOperationBase.STATUS_ERROR, missing.Status);
-            Assert.Contains("User card 5 is missing.", missing.Message);
+            Assert.Contains("Card 5 not found on controller.", missing.Message);
         }
 
         [Theory]

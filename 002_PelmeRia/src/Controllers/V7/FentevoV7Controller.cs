@@ -2524,14 +2524,11 @@ namespace PelmeRia.Controllers.V7
 		public void SetCardValidDate(string card, DateTime date)
 		{
 			int address = FindCard(card, 3 /*Retry 3 times*/);
-			// An address of 0 is treated the same as not found.
-			if (address > 0)
+			// -1 means not found; 0 is the first record.
+			if (address >= 0)
 			{
-				// if controller supports V9 command set, address is global, adjust it
-				if (FentevoDevices.V7to9Controllers.Contains(connectedControllerType))
-				{
-					address += FentevoV7Definitions.ADDRESS_USERS;
-				}
+				// FindCard gives the record's offset in the users table, make it absolute
+				address += FentevoV7Definitions.ADDRESS_USERS;
 
 				int userLength = 0x09;
 				byte[] recv = MemoryRead(address, userLength, 3);
