@@ -16,8 +16,8 @@ namespace PelmeRia.Controllers.StandaloneReader
 {
     /// <summary>
     /// Driver for a reader that pushes card numbers on its own link. Only connection handling,
-    /// event reading and fingerprint template calls do any work; the other interface members return
-    /// fixed values or do nothing.
+    /// event reading, memory packets and fingerprint template calls do any work; the other interface
+    /// members return fixed values or do nothing.
     /// </summary>
     public class FentevoStandaloneReaderController : IFentevoController, IDisposable
     {
@@ -165,8 +165,7 @@ namespace PelmeRia.Controllers.StandaloneReader
 
                 try
                 {
-                    // Only the assignment is shown. The value is not passed to the stream in this
-                    // class.
+                    // The reply wait of each memory packet.
                     CommunicationTimeout = Convert.ToInt32(settings.Get("ComCommunicationTimeout", true));
                 }
                 catch (Exception ex)
