@@ -1,9 +1,13 @@
 // Stand-in for System.Management (WMI): ManagementObjectSearcher, ManagementObjectCollection and
 // ManagementBaseObject. Mono's System.Management answers every query with
 // NotImplementedException, as these machines have no WMI host. This one answers
-// "SELECT * FROM <class>" queries from the instances it holds for each class; the library asks
-// for Win32_SerialPort and Win32_USBHub. No instances are held yet (the issues that add the device
-// stand-ins list them), so a query answers with an empty collection.
+// "SELECT * FROM <class>" queries for the two classes the library asks for, from the stand-in
+// devices this machine has: Win32_USBHub lists the FTDI chips the FTD2XX_NET stand-in's setting
+// (FTD2XX_NET_DEVICES) names, with DeviceID "USB\VID_0403&PID_6001\<serial>"; Win32_SerialPort
+// lists the ports of the environment variable WMI_SERIAL_PORTS ("port=serial" or "port", separated
+// by ';', e.g. "COM3=JAK00002" for a reader behind a USB serial port, PNPDeviceID
+// "FTDIBUS\VID_0403+PID_6001\<serial>") and then the ports SerialPort.GetPortNames gives. Any other
+// class answers with an empty collection.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,8 +17,7 @@ namespace System.Management
 {
     public class ManagementObjectSearcher : IDisposable
     {
-        private static readonly Dictionary<string, List<ManagementBaseObject>> instances =
-            new Dictionary<string, List<ManagementBaseObject>>(StringComparer.OrdinalIgnoreCase);
+        public const string SerialPortsSetting = "WMI_SERIAL_PORTS";
 
         private readonly string queryString;
 
@@ -31,12 +34,35 @@ namespace System.Management
             {
                 throw new ManagementException("Invalid query: " + queryString);
             }
-            List<ManagementBaseObject> found;
-            lock (instances)
+            List<ManagementBaseObject> found = new List<ManagementBaseObject>();
+            if (words[from + 1].Equals("Win32_USBHub", StringComparison.OrdinalIgnoreCase))
             {
-                instances.TryGetValue(words[from + 1], out found);
-                return new ManagementObjectCollection(found == null ? new List<ManagementBaseObject>() : found.ToList());
+                foreach (string[] device in Pairs(Environment.GetEnvironmentVariable(FTD2XX_NET.FTDI.DevicesSetting)))
+                {
+                    found.Add(new ManagementBaseObject(new Dictionary<string, object> { { "DeviceID", @"USB\VID_0403&PID_6001\" + device[0] } }));
+                }
             }
+            else if (words[from + 1].Equals("Win32_SerialPort", StringComparison.OrdinalIgnoreCase))
+            {
+                List<string[]> ports = Pairs(Environment.GetEnvironmentVariable(SerialPortsSetting));
+                ports.AddRange(System.IO.Ports.SerialPort.GetPortNames().Select(p => new[] { p }));
+                foreach (string[] port in ports.GroupBy(p => p[0]).Select(g => g.First()))
+                {
+                    found.Add(new ManagementBaseObject(new Dictionary<string, object>
+                    {
+                        { "DeviceID", port[0] },
+                        { "PNPDeviceID", port.Length > 1 ? @"FTDIBUS\VID_0403+PID_6001\" + port[1] : null }
+                    }));
+                }
+            }
+            return new ManagementObjectCollection(found);
+        }
+
+        /// <summary>"a=b;c" as {a, b}, {c}; empty parts are skipped.</summary>
+        private static List<string[]> Pairs(string setting)
+        {
+            return (setting ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(p => p.Split('=').Select(v => v.Trim()).ToArray()).ToList();
         }
 
         public void Dispose()

@@ -14,6 +14,12 @@ namespace PelmeRia.Manager
     /// </summary>
     public class FentevoTibboDiscovery
     {
+        /// <summary>
+        /// Environment variable naming the address the UDP commands are sent to; unset, they go to
+        /// the broadcast address 255.255.255.255.
+        /// </summary>
+        public const string BroadcastAddressSetting = "PELMERIA_DISCOVERY_ADDRESS";
+
         public static string FormatTibboMAC(string mac)
         {
             string formattedMAC = string.Empty;
@@ -134,7 +140,8 @@ namespace PelmeRia.Manager
                 if (returnValue == "A")
                 {
                     returnValue = SendReceiveSingleUDP("GIP", networkIPAddress, macAddress);
-                    IPAddress = returnValue;
+                    // The reply is "A" followed by the address.
+                    IPAddress = returnValue.TrimStart('A');
                     returnValue = SendReceiveSingleUDP("O", networkIPAddress, macAddress);
                     return true;
                 }
@@ -552,7 +559,7 @@ namespace PelmeRia.Manager
             var broadcast = string.IsNullOrEmpty(remoteMAC);
             // Even a command for one device goes to the broadcast address; it is addressed only
             // through the earlier "W" plus MAC command.
-            EndPoint ep = new IPEndPoint(IPAddress.Broadcast, 65535);
+            EndPoint ep = new IPEndPoint(IPAddress.Parse(Environment.GetEnvironmentVariable(BroadcastAddressSetting) ?? IPAddress.Broadcast.ToString()), 65535);
             byte[] sendbuf = Encoding.ASCII.GetBytes(command);
             var replies = new List<string>();
             IPAddress sourceIpAddress;
