@@ -98,13 +98,16 @@ namespace PelmeRia.Manager
                     }
                     break;
                 case "Socket":
-                    if (parameters.Get("Transport") == "Socket" && parameters.Get("Host") == IPAddress && Convert.ToUInt16(parameters.Get("Port")) == SocketPort)
+                case "ETHERNET":
+                case "ETHERNETNEW":
+                    if (parameters.Get("Transport") == Type && parameters.Get("Host") == IPAddress && Convert.ToUInt16(parameters.Get("Port")) == SocketPort)
                     {
                         return true;
                     }
                     break;
                 case "SerialPort":
-                    if (parameters.Get("Transport") == "SerialPort" && parameters.Get("Port") == ComPort)
+                case "SERIAL":
+                    if (parameters.Get("Transport") == Type && parameters.Get("Port") == ComPort)
                     {
                         return true;
                     }

@@ -653,8 +653,10 @@ namespace PelmeRia.Manager
 
             // Create a temp V9 on the current comm line
             // Use this controller to ping devices
+            // A discovered line names its transport Socket or SerialPort; the V9 line takes the SDK's names.
+            string transport = commLine.Transport == "Socket" ? "ETHERNET" : commLine.Transport == "SerialPort" ? "SERIAL" : commLine.Transport;
             FentevoData parameters = new FentevoData();
-            parameters.Add("Transport", commLine.Transport);
+            parameters.Add("Transport", transport);
             parameters.Add("Address", commLine.Address);
             // Socket
             parameters.Add("Host", commLine.IP);
@@ -718,7 +720,7 @@ namespace PelmeRia.Manager
                     logger.LogMessage(m.XPelmeRiaManager.Msg1006, "Getting device info, addr: " + address, "", "FindControllersV9", null, 6);
 
                     parameters = new FentevoData();
-                    parameters.Add("Transport", commLine.Transport);
+                    parameters.Add("Transport", transport);
                     parameters.Add("Address", address.ToString());
                     // Socket
                     parameters.Add("Host", commLine.IP);

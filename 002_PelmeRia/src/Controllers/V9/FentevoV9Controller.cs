@@ -178,7 +178,7 @@ namespace PelmeRia.Controllers.V9
                     // Only the first door flagged "true" for a channel is mapped, and later doors
                     // for that channel are ignored. Unflagged doors keep the default mapping where
                     // door n uses reader n.
-                    bool isChannelForDoor = settings.Get("Reader" + channel + "Door" + door) == "true";
+                    bool isChannelForDoor = settings.Get("Reader" + channel + "Door" + door, true) == "true";
                     if (isChannelForDoor)
                     {
                         SetDoorReader(door, (byte)channel);
@@ -187,7 +187,7 @@ namespace PelmeRia.Controllers.V9
                 }
             }
             // Device type support
-            if (settings.Get("DeviceType") != null)
+            if (settings.Get("DeviceType", true) != null)
             {
                 // Enum.Parse throws on a DeviceType that is neither an enum name nor a number,
                 // which aborts Add.
@@ -195,7 +195,7 @@ namespace PelmeRia.Controllers.V9
 
             }
             UserLength = 32;
-            var idLng = settings.Get("IdLng");
+            var idLng = settings.Get("IdLng", true);
             if (idLng != null)
             {
                 // An IdLng of "3" or empty gives a 24-bit card mask, 0xFFFFFF. Any other value
@@ -204,13 +204,13 @@ namespace PelmeRia.Controllers.V9
             }
 
 
-            if (settings.Get("EnablePushEvents") != null)
+            if (settings.Get("EnablePushEvents", true) != null)
             {
                 //INDICATES IF THE CONTROLLER IS OPERATING IN PUSH COMMUNICATION MODE
                 isPushCommunication = (settings.Get("EnablePushEvents") == "true");
             }
 
-            if (settings.Get("ComPushKeepAliveInterval") != null)
+            if (settings.Get("ComPushKeepAliveInterval", true) != null)
             {
                 try
                 {
@@ -228,7 +228,7 @@ namespace PelmeRia.Controllers.V9
             pushKeepAliveInterval = new TimeSpan(pushKeepAliveIntervalMS * TimeSpan.TicksPerMillisecond);
 
             // Biostation2 controllers always read events offline, whatever the setting says.
-            isOfflineMode = (controllerType == ControllerType.Biostation2 || settings.Get("OfflineMode") == "true");
+            isOfflineMode = (controllerType == ControllerType.Biostation2 || settings.Get("OfflineMode", true) == "true");
             
             // Keys missing from the settings fall back to the built-in arrays. The third-party key
             // uses the shorter 16-byte array.
