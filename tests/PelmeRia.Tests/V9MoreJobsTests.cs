@@ -303,17 +303,20 @@ namespace PelmeRia.Tests
         }
 
         [Fact]
-        public void KeyManagerStatusAndCardValidDateDoNothingOnV9()
+        public void CardValidDateIsWrittenIntoTheUserRecordAndKeyManagerStatusChangesNothing()
         {
             SDKV9Device device;
             int id = stand.Add(out device);
             stand.Ok(id, V9Stand.Data());
-            byte[] users = device.TableBytes((int)SDKV9TableM.Users);
+            byte[] before = device.TableBytes((int)SDKV9TableM.Users);
 
             stand.Ok(id, new FentevoOperationGetKeyManagerStatus());
+            Assert.Equal(before, device.TableBytes((int)SDKV9TableM.Users));
             stand.Ok(id, new FentevoOperationSetCardValidDate("1001", new DateTime(2026, 1, 31)));
 
-            Assert.Equal(users, device.TableBytes((int)SDKV9TableM.Users));
+            byte[] users = device.TableBytes((int)SDKV9TableM.Users);
+            Assert.Equal((ushort)(26 << 9 | 1 << 5 | 31), BitConverter.ToUInt16(users, 16));
+            Assert.Equal(BitConverter.ToUInt16(before, 32 + 16), BitConverter.ToUInt16(users, 32 + 16));
             stand.Manager.RemoveController(id);
         }
 

@@ -1726,7 +1726,7 @@ namespace PelmeRia.Controllers
         /// anti-passback status. It returns false when the number is not numeric, the card is not
         /// found, or the stored card does not match.
         /// </summary>
-        private bool GetUser(string cardNumber, out int offset, out byte[] memory, out UInt16? group, out byte? apbStatus)
+        protected bool GetUser(string cardNumber, out int offset, out byte[] memory, out UInt16? group, out byte? apbStatus)
         {
             var method = "GetUser";
 
@@ -1797,7 +1797,7 @@ namespace PelmeRia.Controllers
         /// Null arguments leave their field unchanged. resetStatus first clears counters, master,
         /// link and anti-passback state.
         /// </summary>
-        private void SetUser(int offset, byte[] memory, bool writeBack, bool commit, bool resetStatus,
+        protected void SetUser(int offset, byte[] memory, bool writeBack, bool commit, bool resetStatus,
             UInt16? group = null, byte? apbStatus = null,
             bool? isAlternativeActionActive = null,
             DateTime? validFrom = null, DateTime? validTo = null, bool? isLost = null)

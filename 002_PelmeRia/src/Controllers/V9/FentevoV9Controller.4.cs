@@ -883,6 +883,12 @@ namespace PelmeRia.Controllers.V9
 
         public void SetCardValidDate(string card, DateTime date)
         {
+            int offset;
+            byte[] memory;
+            UInt16? group;
+            byte? apbStatus;
+            if (GetUser(card, out offset, out memory, out group, out apbStatus))
+                SetUser(offset, memory, true, true, false, validTo: date);
         }
 
         #endregion
