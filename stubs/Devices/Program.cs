@@ -26,7 +26,6 @@ namespace Devices
             List<IDisposable> running = new List<IDisposable> { v7, reader };
             running.Add(FaceTerminal.FromSettings(settings).Start());
             running.Add(NetworkModule.FromSettings(settings).Start());
-            // running.Add(<next stand-in>.FromSettings(settings).Start());
 
             Console.WriteLine("V7 controller on 127.0.0.1:" + v7.Port + " address " + v7.Address + ", stand-alone reader on 127.0.0.1:" + reader.Port);
             Console.WriteLine("Network module " + settings["NetModuleMac"] + " on UDP 127.0.0.1:" + NetworkModule.DiscoveryPort + " (a caller's discovery reaches it with PELMERIA_DISCOVERY_ADDRESS=127.0.0.1)");
