@@ -25,14 +25,6 @@ namespace PelmeRia.Tests
             return stand.Ok(id, new FentevoOperationGetSettings()).Settings;
         }
 
-        private static FentevoData Data(params string[] pairs)
-        {
-            var data = new FentevoData();
-            for (int i = 0; i < pairs.Length; i += 2)
-                data.Add(pairs[i], pairs[i + 1]);
-            return data;
-        }
-
         [Fact]
         public void ReadingSettingsGivesTheDevicesIdentityAndSetup()
         {
@@ -60,7 +52,7 @@ namespace PelmeRia.Tests
             SDKV9Device device;
             int id = stand.Add(out device);
 
-            stand.Ok(id, new FentevoOperationUpdateSettings(Data("TimeOpenFor", "5", "Dimmer", "7", "FlagsFire", "true", "KeypadLevelOnReset", "1"), false));
+            stand.Ok(id, new FentevoOperationUpdateSettings(V9Stand.Pairs("TimeOpenFor", "5", "Dimmer", "7", "FlagsFire", "true", "KeypadLevelOnReset", "1"), false));
 
             var settings = Settings(id);
             Assert.Equal("50", settings.Get("TimeOpenFor"));
@@ -77,7 +69,7 @@ namespace PelmeRia.Tests
             SDKV9Device device;
             int id = stand.Add(out device);
 
-            stand.Ok(id, new FentevoOperationUpdateBasicSettings(Data("IdLng", "3", "ControllerLang", "2", "FlagsCTRBuzzer", "true")));
+            stand.Ok(id, new FentevoOperationUpdateBasicSettings(V9Stand.Pairs("IdLng", "3", "ControllerLang", "2", "FlagsCTRBuzzer", "true")));
 
             var settings = Settings(id);
             Assert.Equal("3", settings.Get("IdLng"));
@@ -93,8 +85,8 @@ namespace PelmeRia.Tests
             SDKV9Device device;
             int id = stand.Add(out device);
 
-            stand.Ok(id, new FentevoOperationUpdateNetSettings(Data("IPV4Address", "127.0.0.5", "IPV4NetPort", "1001", "IPV4NetTimeout", "3000", "FlagsDHCP", "true")));
-            stand.Ok(id, new FentevoOperationUpdateMACSettings(Data("MACAddress", "0C:04:00:AA:BB:CC", "MACIPV4Address", "127.0.0.9")));
+            stand.Ok(id, new FentevoOperationUpdateNetSettings(V9Stand.Pairs("IPV4Address", "127.0.0.5", "IPV4NetPort", "1001", "IPV4NetTimeout", "3000", "FlagsDHCP", "true")));
+            stand.Ok(id, new FentevoOperationUpdateMACSettings(V9Stand.Pairs("MACAddress", "0C:04:00:AA:BB:CC", "MACIPV4Address", "127.0.0.9")));
 
             var net = stand.Ok(id, new FentevoOperationGetNetSettings()).Settings;
             var mac = stand.Ok(id, new FentevoOperationGetMACSettings()).Settings;
@@ -124,7 +116,7 @@ namespace PelmeRia.Tests
         {
             SDKV9Device device;
             int id = stand.Add(out device);
-            stand.Ok(id, new FentevoOperationUpdateBasicSettings(Data("IdLng", "3")));
+            stand.Ok(id, new FentevoOperationUpdateBasicSettings(V9Stand.Pairs("IdLng", "3")));
             Assert.Equal("3", Settings(id).Get("IdLng"));
 
             stand.Ok(id, new FentevoOperationSetFactoryDefaults());
@@ -141,7 +133,7 @@ namespace PelmeRia.Tests
         {
             SDKV9Device device;
             int id = stand.Add(out device);
-            stand.Ok(id, new FentevoOperationExecuteFunction(Data("Reader", "1", "Function", "2")));
+            stand.Ok(id, new FentevoOperationExecuteFunction(V9Stand.Pairs("Reader", "1", "Function", "2")));
             Assert.Equal("1", stand.Ok(id, new FentevoOperationGetApplicationSettings()).Settings.Get("AllOutput"));
 
             stand.Ok(id, new FentevoOperationReset());
@@ -216,7 +208,7 @@ namespace PelmeRia.Tests
 
             stand.Ok(id, new FentevoOperationSetPresentCounter(42));
             stand.Ok(id, new FentevoOperationDisplayText(text));
-            stand.Ok(id, new FentevoOperationExecuteFunction(Data("Reader", "1", "Function", "2")));
+            stand.Ok(id, new FentevoOperationExecuteFunction(V9Stand.Pairs("Reader", "1", "Function", "2")));
 
             var application = stand.Ok(id, new FentevoOperationGetApplicationSettings()).Settings;
             Assert.Equal("42", application.Get("PresentCounter"));
@@ -242,7 +234,7 @@ namespace PelmeRia.Tests
             {
                 stand.Manager.StartGetEvents();
                 device.PresentCard(2, 5555);
-                stand.Ok(id, new FentevoOperationExecuteFunction(Data("Reader", "1", "Function", "1")));
+                stand.Ok(id, new FentevoOperationExecuteFunction(V9Stand.Pairs("Reader", "1", "Function", "1")));
                 Assert.True(SpinWait.SpinUntil(() => { lock (got) return got.Count >= 3; }, 5000));
                 DateTime now = device.Now;
 

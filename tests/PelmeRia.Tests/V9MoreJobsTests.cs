@@ -25,14 +25,6 @@ namespace PelmeRia.Tests
             return Enumerable.Range(0, length).Select(i => (byte)(i * 7 + seed)).ToArray();
         }
 
-        private static FentevoData Data(params string[] pairs)
-        {
-            var data = new FentevoData();
-            for (int i = 0; i < pairs.Length; i += 2)
-                data.Add(pairs[i], pairs[i + 1]);
-            return data;
-        }
-
         [Fact]
         public void UploadFirmwareReportsProgressAndTheDeviceRunsTheSignedImage()
         {
@@ -94,7 +86,7 @@ namespace PelmeRia.Tests
         private int PurseController(out SDKV9Device device, Action<FentevoData> parameters = null)
         {
             int id = stand.Add(out device, parameters: parameters);
-            stand.Ok(id, new FentevoOperationUpdateBasicSettings(Data("DeviceType", "7")));
+            stand.Ok(id, new FentevoOperationUpdateBasicSettings(V9Stand.Pairs("DeviceType", "7")));
             return id;
         }
 

@@ -34,6 +34,15 @@ namespace PelmeRia.Tests
             return Manager.AddController(id, "V9", p);
         }
 
+        /// <summary>Settings from key, value, key, value ...</summary>
+        public static FentevoData Pairs(params string[] pairs)
+        {
+            var data = new FentevoData();
+            for (int i = 0; i < pairs.Length; i += 2)
+                data.Add(pairs[i], pairs[i + 1]);
+            return data;
+        }
+
         public static FentevoData Parameters(string host, ushort port, byte address)
         {
             var p = new FentevoData();
