@@ -2,8 +2,8 @@
 // calls it: a form POST to authentication.psp with AUTH_Username, AUTH_Password and AUTH_Encrypt.
 // It checks the user name and password it holds and answers in the X-PSPStatus and X-PSPMessage
 // headers the client reads ("000" is success), with a session cookie on success. Listens on
-// 127.0.0.1 only. Settings: FacePort (default 10300; 0 takes a free port), FaceUser and
-// FacePassword (default admin/admin).
+// 127.0.0.1 only. Settings (the Devices program's App.config): FacePort (0 takes a free port), FaceUser and
+// FacePassword.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,10 +33,7 @@ namespace Devices
 
         public static FaceTerminal FromSettings(IDictionary<string, string> s)
         {
-            string port, user, password;
-            return new FaceTerminal(s.TryGetValue("FaceUser", out user) ? user : "admin",
-                s.TryGetValue("FacePassword", out password) ? password : "admin",
-                s.TryGetValue("FacePort", out port) ? int.Parse(port) : 10300);
+            return new FaceTerminal(s["FaceUser"], s["FacePassword"], int.Parse(s["FacePort"]));
         }
 
         /// <summary>The port listened on; with port 0 a free one is taken at Start.</summary>
