@@ -129,16 +129,18 @@ namespace PelmeRia.Tests
         }
 
         [Fact]
-        public void ResetPutsTheOutputsAtRestAndWaitsForTheController()
+        public void ResetPutsTheOutputsAtRestAndWaitsForTheControllerAndTheDoorStatusFollowsTheOutputs()
         {
             SDKV9Device device;
             int id = stand.Add(out device);
             stand.Ok(id, new FentevoOperationExecuteFunction(V9Stand.Pairs("Reader", "1", "Function", "2")));
             Assert.Equal("1", stand.Ok(id, new FentevoOperationGetApplicationSettings()).Settings.Get("AllOutput"));
+            Assert.Equal(PelmeRiaDoorStatus.Closed, stand.Manager.GetDeviceStatuses().Single(s => s.ControllerId == id).Door1Status);
 
             stand.Ok(id, new FentevoOperationReset());
 
             Assert.Equal("0", stand.Ok(id, new FentevoOperationGetApplicationSettings()).Settings.Get("AllOutput"));
+            Assert.Equal(PelmeRiaDoorStatus.Open, stand.Manager.GetDeviceStatuses().Single(s => s.ControllerId == id).Door1Status);
             stand.Manager.RemoveController(id);
         }
 
@@ -214,8 +216,6 @@ namespace PelmeRia.Tests
             Assert.Equal("42", application.Get("PresentCounter"));
             Assert.Equal("1", application.Get("OutputUnlocked0"));
             Assert.StartsWith("Hello", Encoding.Unicode.GetString(device.TableBytes((int)SDKV9TableM.ScreenText2).Skip(16).ToArray()));
-            // The V9 controller never sets its output status, so its doors read open.
-            Assert.Equal(PelmeRiaDoorStatus.Open, stand.Manager.GetDeviceStatuses().Single(s => s.ControllerId == id).Door1Status);
             stand.Manager.RemoveController(id);
         }
 

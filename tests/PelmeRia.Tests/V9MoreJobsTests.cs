@@ -295,7 +295,7 @@ namespace PelmeRia.Tests
         }
 
         [Fact]
-        public void CardValidDateIsWrittenIntoTheUserRecordAndKeyManagerStatusChangesNothing()
+        public void CardValidDateIsWrittenIntoTheUserRecordOfAKnownCardOnlyAndKeyManagerStatusChangesNothing()
         {
             SDKV9Device device;
             int id = stand.Add(out device);
@@ -309,6 +309,11 @@ namespace PelmeRia.Tests
             byte[] users = device.TableBytes((int)SDKV9TableM.Users);
             Assert.Equal((ushort)(26 << 9 | 1 << 5 | 31), BitConverter.ToUInt16(users, 16));
             Assert.Equal(BitConverter.ToUInt16(before, 32 + 16), BitConverter.ToUInt16(users, 32 + 16));
+
+            var missing = stand.Run(id, new FentevoOperationSetCardValidDate("4711", new DateTime(2026, 1, 31)));
+            Assert.Equal(FentevoOperationBase.STATUS_ERROR, missing.Status);
+            Assert.EndsWith("User card 4711 is missing.", missing.Message);
+            Assert.Equal(users, device.TableBytes((int)SDKV9TableM.Users));
             stand.Manager.RemoveController(id);
         }
 

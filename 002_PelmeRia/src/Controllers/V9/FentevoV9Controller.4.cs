@@ -887,8 +887,13 @@ namespace PelmeRia.Controllers.V9
             byte[] memory;
             UInt16? group;
             byte? apbStatus;
-            if (GetUser(card, out offset, out memory, out group, out apbStatus))
-                SetUser(offset, memory, true, true, false, validTo: date);
+            if (!GetUser(card, out offset, out memory, out group, out apbStatus))
+            {
+                var message = "User card " + card + " is missing.";
+                Log(Message.WRN1, message, "SetCardValidDate", DeviceId);
+                throw new Exception(message);
+            }
+            SetUser(offset, memory, true, true, false, validTo: date);
         }
 
         #endregion

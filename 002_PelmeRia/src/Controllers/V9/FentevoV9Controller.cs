@@ -736,6 +736,10 @@ namespace PelmeRia.Controllers.V9
                         case "NewEventOffset":
                             this.NewEventOffset = Convert.ToInt32(_Definitions.DefApplication.GetValue(RecordApplication, "NewEventOffset"));
                             break;
+                        case "AllOutput":
+                            this.StatusAllOutput = (byte)_Definitions.DefApplication.GetValue(RecordApplication, "AllOutput");
+                            val = this.StatusAllOutput.ToString();
+                            break;
                         case "DeviceType":
                             val = _Definitions.DefApplication.GetValueAsString(RecordApplication, item.Key);
                             Enum.TryParse<ControllerDeviceType>(val, out connectedDeviceType);
