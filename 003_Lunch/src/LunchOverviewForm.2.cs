@@ -138,9 +138,10 @@ namespace Lunch
                         }
                     }
                     // The line's from/to times name the interval (its StartMin/StopMin); the menu is
-                    // stored for the first place whose timetable has that interval, else not at all.
+                    // stored for the first place of the menu's supplier whose timetable has that
+                    // interval, else not at all.
                     Interval txtInterval = lunchIntervals.FirstOrDefault(i => i.StartMin == lunchMenu.TimeFrom.Hour * 60 + lunchMenu.TimeFrom.Minute && i.StopMin == lunchMenu.TimeTo.Hour * 60 + lunchMenu.TimeTo.Minute);
-                    Place txtPlace = txtInterval == null ? null : lunchPlaces.FirstOrDefault(p => LocationData.Any(ld => ld.PlaceId == p.Id && lunchLocationIntervals.Any(lli => lli.TimetableId == ld.TimetableId && lli.IntervalId == txtInterval.Id)));
+                    Place txtPlace = txtInterval == null ? null : lunchPlaces.FirstOrDefault(p => p.SupplierId == lunchMenu.SupplierId && LocationData.Any(ld => ld.PlaceId == p.Id && lunchLocationIntervals.Any(lli => lli.TimetableId == ld.TimetableId && lli.IntervalId == txtInterval.Id)));
                     if (txtPlace != null)
                     {
                         lunchMenu.PlaceId = txtPlace.Id;

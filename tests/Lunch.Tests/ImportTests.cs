@@ -72,12 +72,14 @@ namespace Lunch.Tests
                     new DateTime(2026, 12, 21).ToShortDateString() + ";11:00;14:00;Lentil stew;" + 4.80m + ";1",
                     new DateTime(2026, 12, 21).ToShortDateString() + ";22:00;02:00;Toast;" + 3.10m + ";1",
                     new DateTime(2026, 12, 21).ToShortDateString() + ";08:00;09:00;Porridge;" + 2.00m + ";1",
+                    new DateTime(2026, 12, 21).ToShortDateString() + ";11:00;14:00;Falafel;" + 5.50m + ";2",
                 });
                 app.Call("ReadTXTFile", file);
                 Assert.Contains(DataStore.Data.Menus, m => m.LunchDesc == "Lentil stew" && m.Date == new DateTime(2026, 12, 21) && m.PlaceId == 1 && m.IntervalId == 1 && m.SupplierId == 1 && m.Price == 4.80m);
                 Assert.Contains(DataStore.Data.Menus, m => m.LunchDesc == "Toast" && m.PlaceId == 3 && m.IntervalId == 3);
                 Assert.DoesNotContain(DataStore.Data.Menus, m => m.LunchDesc == "Porridge");
-                Assert.Equal(7, app.Get<DataGridView>("dgvMenus").Rows.Count);
+                Assert.Contains(DataStore.Data.Menus, m => m.LunchDesc == "Falafel" && m.PlaceId == 2 && m.IntervalId == 1 && m.SupplierId == 2);
+                Assert.Equal(8, app.Get<DataGridView>("dgvMenus").Rows.Count);
                 File.Delete(file);
             }
         }
