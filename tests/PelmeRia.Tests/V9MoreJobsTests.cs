@@ -312,7 +312,7 @@ namespace PelmeRia.Tests
 
             var missing = stand.Run(id, new FentevoOperationSetCardValidDate("4711", new DateTime(2026, 1, 31)));
             Assert.Equal(FentevoOperationBase.STATUS_ERROR, missing.Status);
-            Assert.EndsWith("User card 4711 is missing.", missing.Message);
+            Assert.Equal("General error User card 4711 is missing.", missing.Message);
             Assert.Equal(users, device.TableBytes((int)SDKV9TableM.Users));
             stand.Manager.RemoveController(id);
         }
