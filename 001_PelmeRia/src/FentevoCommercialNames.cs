@@ -431,8 +431,8 @@ namespace PelmeRia
 		}
 
 		/// <summary>
-		/// NUL characters are stripped because XML 1.0 cannot carry them in attribute values. Every
-		/// value must be non-null here, since Replace is called on it.
+		/// NUL characters are stripped because XML 1.0 cannot carry them in attribute values. A null
+		/// value is passed through as null.
 		/// </summary>
 		public List<FentevoDataItem> ToDataItemList()
 		{
@@ -442,7 +442,7 @@ namespace PelmeRia
 			{
 				FentevoDataItem item = new FentevoDataItem();
 				item.Keyword = kv.Key;
-				item.Value = kv.Value.Replace("\0", "");
+				item.Value = (kv.Value == null) ? null : kv.Value.Replace("\0", "");
 				items.Add(item);
 			}
 			return items;
