@@ -145,10 +145,10 @@ namespace PelmeRia.Controllers.FaceAPI
             if (PSPparameters != null)
             {
 
-                string delimiter = String.Empty;
+                string delimiter = PostData == String.Empty ? String.Empty : "&";
                 foreach(string Attribute in PSPparameters.Keys)
                 {
-                    PostData = PostData + delimiter + Attribute + "=" + PSPparameters.Get(Attribute);
+                    PostData = PostData + delimiter + Attribute + "=" + Uri.EscapeDataString(PSPparameters.Get(Attribute) ?? String.Empty);
                     delimiter = "&";
                 }
             }
