@@ -52,7 +52,7 @@ namespace PelmeRia.Tests
             SDKV9Device device;
             int id = stand.Add(out device);
 
-            stand.Ok(id, new FentevoOperationUpdateSettings(V9Stand.Pairs("TimeOpenFor", "5", "Dimmer", "7", "FlagsFire", "true", "KeypadLevelOnReset", "1"), false));
+            stand.Ok(id, new FentevoOperationUpdateSettings(V9Stand.Pairs("TimeOpenFor", "5", "Dimmer", "7", "FlagsFire", "true", "KeypadLevelOnReset", "1", "StartMacro", "1", "GtMacro", "0"), false));
 
             var settings = Settings(id);
             Assert.Equal("50", settings.Get("TimeOpenFor"));
@@ -60,6 +60,8 @@ namespace PelmeRia.Tests
             // A flag reads as its masked bit: FlagsFire is bit 1.
             Assert.Equal("2", settings.Get("FlagsFire"));
             Assert.Equal("1", settings.Get("KeypadLevelOnReset"));
+            // A setup macro comes as 0 for none (stored 64) and 1 for macro 0.
+            Assert.Equal(new[] { "0", "64" }, new[] { settings.Get("StartMacro"), settings.Get("GtMacro") });
             stand.Manager.RemoveController(id);
         }
 
@@ -76,6 +78,10 @@ namespace PelmeRia.Tests
             Assert.Equal("2", settings.Get("ControllerLang"));
             Assert.Equal("1", settings.Get("FlagsCTRBuzzer"));
             Assert.Equal("1", settings.Get("Address"));
+
+            var refused = stand.Run(id, new FentevoOperationUpdateBasicSettings(V9Stand.Pairs("IdLng", "5")));
+            Assert.Equal("General error IdLng not in range: 5", refused.Message);
+            Assert.Equal("3", Settings(id).Get("IdLng"));
             stand.Manager.RemoveController(id);
         }
 

@@ -554,8 +554,8 @@ namespace PelmeRia.Controllers
                         int intValue = Convert.ToUInt16(value);
 
                         // Shifts the web numbering onto the controller numbering: 0 becomes 64,
-                        // the "non macro" value, and 1 becomes 65.
-                        intValue = intValue + 64;
+                        // the "non macro" value, and 1 becomes macro 0.
+                        intValue = intValue == 0 ? 64 : intValue - 1;
 
                         value = intValue.ToString();
                     }
@@ -946,22 +946,22 @@ namespace PelmeRia.Controllers
                 throw new ApplicationException("CommType not in range: " + subtypeS);
             if (langFound && !byte.TryParse(langS, out lang))
                 throw new ApplicationException("ControllerLang not in range: " + langS);
-            if ( baudFound && !uint.TryParse(baudS, out baud) 
-                && (baud == 1200 || baud == 2400 || baud == 4800 || baud == 9600 || baud == 19200 || baud == 38400 || baud == 57600 || baud == 115200 || baud == 230400))
+            if ( baudFound && (!uint.TryParse(baudS, out baud) 
+                || !(baud == 1200 || baud == 2400 || baud == 4800 || baud == 9600 || baud == 19200 || baud == 38400 || baud == 57600 || baud == 115200 || baud == 230400)))
                 throw new ApplicationException("CommBaud not in range: " + baudS);
-            if (parityFound && !byte.TryParse(parityS, out parity) && (parity >= 0 && parity <= 2))
+            if (parityFound && (!byte.TryParse(parityS, out parity) || !(parity >= 0 && parity <= 2)))
                 throw new ApplicationException("CommParity not in range: " + parityS);
-            if (stoptFound && !byte.TryParse(stopS, out stop) && (stop >= 1 && stop <= 2))
+            if (stoptFound && (!byte.TryParse(stopS, out stop) || !(stop >= 1 && stop <= 2)))
                 throw new ApplicationException("CommStop not in range: " + stopS);
             if (spidermodeFound && !bool.TryParse(spidermodeS, out spiderModeEnabled))
                 throw new ApplicationException("FlagsSpiderMode not in range: " + spidermodeS);
             if (buzzerFound && !bool.TryParse(buzzerS, out buzzer))
                 throw new ApplicationException("FlagsCTRBuzzer not in range: " + buzzerS);
-            if (idlenFound && !byte.TryParse(idlenS, out idlen) && (idlen == 3 || idlen == 4))
+            if (idlenFound && (!byte.TryParse(idlenS, out idlen) || !(idlen == 3 || idlen == 4)))
                 throw new ApplicationException("IdLng not in range: " + idlenS);
             if (invertReader1Found && !bool.TryParse(invertReader1S, out invertReader1))
                 throw new ApplicationException("Reader1Invert not in range: " + invertReader1S);
-            if (fpsecLevelFound && !byte.TryParse(fpsecLevelS, out fpsecLevel) && (fpsecLevel == 4 || fpsecLevel == 5 || fpsecLevel == 6))
+            if (fpsecLevelFound && (!byte.TryParse(fpsecLevelS, out fpsecLevel) || !(fpsecLevel == 4 || fpsecLevel == 5 || fpsecLevel == 6)))
                 throw new ApplicationException("FingerSecurityLevel not in range: " + fpsecLevelS);
             if (pro3ModeFound && !bool.TryParse(pro3ModeS, out pro3protmode))
                 throw new ApplicationException("Flags3PProtectionMode not in range: " + pro3ModeS);
@@ -1352,9 +1352,9 @@ namespace PelmeRia.Controllers
                     progress.ProgressMessages.Add("csm_finger_enrolled_processing_data");
                     callbackOnOperationProgress(progress);
                 }
-                // Success depends only on the final error code. Code 0 reads the template, and any
+                // Success needs a finished capture, no timeout and final error code 0. Code 0 reads the template, and any
                 // other code adds a message and leaves the template empty.
-                if (checkFingerErrorCode(fpErrorCode, ref progressMessages, ref exitMessage))
+                if (checkFingerErrorCode(fpErrorCode, ref progressMessages, ref exitMessage) && !timeout && !getNewImageSetting)
                 {
                     template = ReadFingerTemplate(position);
                     operationSuccess = true;
@@ -2110,6 +2110,7 @@ namespace PelmeRia.Controllers
         protected byte[] PrepareMaster()
         {
             var memory = new byte[_DefinitionsV9.DefMaster.GetRecordSize() * 4];
+            _DefinitionsV9.DefMaster.FirstRecord();
             for (int i = 0; i < memory.Count(); i++)
                 memory[i] = 0;
             _DefinitionsV9.DefMaster.SetValue(ref memory, "Card", 0);
@@ -2290,24 +2291,24 @@ namespace PelmeRia.Controllers
                 newControllerSettings.TryGetValue("WifiPassword", out var wifiPassword);
                 if (!String.IsNullOrEmpty(ssid) || !String.IsNullOrEmpty(wifiPassword))
                 {
-                    // SSID and password are written only when they are shorter than 16 characters.
+                    // SSID and password are written only when they are shorter than 16 bytes in UTF-8.
                     // Each goes into its own 16-byte zero-filled slot, so at least one trailing
                     // zero remains. Longer values are skipped without an error.
-                    if (!String.IsNullOrEmpty(ssid) && ssid.Length < 16)
+                    if (!String.IsNullOrEmpty(ssid) && Encoding.UTF8.GetByteCount(ssid) < 16)
                     {
                         byte[] data = Encoding.UTF8.GetBytes(ssid);
                         byte[] padded = new byte[16];
-                        for (int i = 0; i < ssid.Length; ++i)
+                        for (int i = 0; i < data.Length; ++i)
                         {
                             padded[i] = data[i];
                         }
                         MemoryPacketReWrite(FentevoSDKV9.SDKV9TableM.Keys, (uint)FentevoV9Definitions.OFFSET_KEYS_WIFI_SSID, padded, 1, false, false);
                     }
-                    if (!String.IsNullOrEmpty(wifiPassword) && wifiPassword.Length < 16)
+                    if (!String.IsNullOrEmpty(wifiPassword) && Encoding.UTF8.GetByteCount(wifiPassword) < 16)
                     {
                         byte[] data = Encoding.UTF8.GetBytes(wifiPassword);
                         byte[] padded = new byte[16];
-                        for (int i = 0; i < wifiPassword.Length; ++i)
+                        for (int i = 0; i < data.Length; ++i)
                         {
                             padded[i] = data[i];
                         }
