@@ -336,7 +336,7 @@ namespace PelmeRia.Controllers.V7
 
             // The command is complete once 6 header bytes plus DataLen bytes have arrived.
             int dataLen = _DefCommand.GetAddressOf("Data");
-            if (_CmdLen <= dataLen)
+            if (_CmdLen < dataLen)
                 return false;
             UInt16 len = (UInt16)_DefCommand.GetValue(_Buffer, "DataLen");
             if (_CmdLen < dataLen + len)
@@ -449,15 +449,30 @@ namespace PelmeRia.Controllers.V7
         public void ReceiveCommand(IFentevoCommunicationStream stream)
         {
 
-            _CmdLen = stream.Read(ref _Buffer, 0);
+            byte[] raw = new byte[MAX_BUFFER_LEN];
+            int rawLen = stream.Read(ref raw, 0);
+            _CmdLen = DecodeCC(raw, rawLen);
 
             while (!IsCommandComplete())
             {
 
-                _CmdLen += stream.Read(ref _Buffer, _CmdLen);
+                rawLen += stream.Read(ref raw, rawLen);
+                _CmdLen = DecodeCC(raw, rawLen);
             }
             // Bytes that arrive after the complete command are thrown away.
             stream.Clear();
+        }
+
+        private int DecodeCC(byte[] raw, int rawLen)
+        {
+            int len = 0;
+            for (int i = 0; i < rawLen; i++)
+            {
+                _Buffer[len++] = raw[i];
+                if (i > 0 && raw[i] == 0xCC && i + 1 < rawLen && raw[i + 1] == 0xCC)
+                    i++;
+            }
+            return len;
         }
 
         public void SendReply(IFentevoCommunicationStream stream)
