@@ -739,7 +739,7 @@ namespace PelmeRia.Controllers.V7
             #region Network settings
             // Network settings
             DefTerminalNetSettings.Add("IPAddress", new FentevoByteTableItem(0x00, "byte", 4, 0xff));
-            DefTerminalNetSettings.Add("Netmask", new FentevoByteTableItem(0x00, "byte", 4, 0xff));            
+            DefTerminalNetSettings.Add("Netmask", new FentevoByteTableItem(0x04, "byte", 4, 0xff));            
             #endregion
 
             #region System Status
