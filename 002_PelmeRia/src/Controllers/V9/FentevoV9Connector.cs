@@ -57,26 +57,34 @@ namespace PelmeRia.Controllers.V9
             {
                 communication = new FentevoSDKV9.SDKCommunicationLineM(0, host, port, readTimeout, spider);
             }
-            // Address 0 means the caller did not give one, so the line is pinged to find the
-            // single controller on it. This must happen after the line is created and before
-            // AddController.
-            if (address == 0)
+            try
             {
-                address = Ping();
+                // Address 0 means the caller did not give one, so the line is pinged to find the
+                // single controller on it. This must happen after the line is created and before
+                // AddController.
+                if (address == 0)
+                {
+                    address = Ping();
+                }
+
+                communication.AddController(address);
+
+                var data = new FentevoData();
+                data.Add("Address", address.ToString());
+
+                // The controller needs the line and its address data before any command is sent. The
+                // settings read at the end depends on both.
+                Controller = new FentevoV9Controller(0);
+                Controller.SetCommunicationLine(communication);
+                Controller.Add(data);
+                //get protocol reader address from 3Pro controller cards setting => if 0 then this is 3Pro controller
+                Controller.GetApplicationSettings(protocolReader: false, protocolReaderAddress: 0); //protocol reader is always false => calling from 3Pro controller
             }
-
-            communication.AddController(address);
-
-            var data = new FentevoData();
-            data.Add("Address", address.ToString());
-
-            // The controller needs the line and its address data before any command is sent. The
-            // settings read at the end depends on both.
-            Controller = new FentevoV9Controller(0);
-            Controller.SetCommunicationLine(communication);
-            Controller.Add(data);
-            //get protocol reader address from 3Pro controller cards setting => if 0 then this is 3Pro controller
-            Controller.GetApplicationSettings(protocolReader: false, protocolReaderAddress: 0); //protocol reader is always false => calling from 3Pro controller
+            catch
+            {
+                communication.Dispose();
+                throw;
+            }
         }
 
         /// <summary>
