@@ -305,11 +305,10 @@ namespace PelmeRia.Controllers.V9
         /// <param name="max">intervals cound</param>
         private void SetMaxIntervals(int max)
         {
-            // Stored value is max+6 in one byte, so the 255 check still allows max 250..255 to
-            // wrap past 255 in the cast.
-            if (max > 255)
+            // Stored value is max+6 in one byte, so max is limited to 249.
+            if (max > 249)
             {
-                throw new FentevoExceptionBadData("Too many intervals - max is 255, has " + max);
+                throw new FentevoExceptionBadData("Too many intervals - max is 249, has " + max);
             }
 
             // Zero intervals are stored as one, so the record length never drops to 6.
@@ -618,8 +617,7 @@ namespace PelmeRia.Controllers.V9
             {
                 memoryPack = FentevoByteTable.GetSubArray(memory, (chuck * chuckLen), chuckLen);
 
-                // Each packet gets 5 tries; when they run out the method returns without an
-                // exception, so a failed write is visible only through StatusNumError.
+                // Each packet gets 5 tries; when they run out MemoryPacketWrite throws.
                 MemoryPacketWrite(table, Convert.ToUInt32(offset + (chuck * chuckLen)), memoryPack, 5, 0);
 
                 if (callbackOnOperationProgress != null)
@@ -679,6 +677,9 @@ namespace PelmeRia.Controllers.V9
                 }
             }
             while (rc < SDKV9ErrorsM.Success && retry > 0);
+
+            if (rc < SDKV9ErrorsM.Success)
+                throw new FentevoExceptionCommunication("MemoryPacketWrite: WriteTable returned " + rc);
         }
 
         // calculate special access key, needed when writing to cards and spd tables
