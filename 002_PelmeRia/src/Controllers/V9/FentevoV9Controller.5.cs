@@ -205,7 +205,10 @@ namespace PelmeRia.Controllers.V9
             {
                 byte[] eventData = _Definitions.DefEvent.GetRecord(data);
                 if (JUtils.CheckAllBytes(eventData, 0xFF))
+                {
+                    _Definitions.DefEvent.NextRecord();
                     continue;
+                }
                 try
                 {
                     FentevoEvent e = new FentevoEvent();
