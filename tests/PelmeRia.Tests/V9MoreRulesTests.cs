@@ -47,6 +47,19 @@ namespace PelmeRia.Tests
             stand.Manager.RemoveController(id);
         }
 
+        [Fact]
+        public void UploadFileToATableTheControllerRefusesFailsWithoutACallback()
+        {
+            SDKV9Device device;
+            int id = stand.Add(out device);
+            device.Refused.Add((SDKV9TableM)165);
+
+            var op = stand.Run(id, new FentevoOperationUploadFile(new byte[10], 165));
+
+            Assert.Equal(FentevoOperationBase.STATUS_ERROR, op.Status);
+            stand.Manager.RemoveController(id);
+        }
+
         [Theory]
         [InlineData(8192, 8192 + 256)]
         [InlineData(8300, 8448 + 256)]

@@ -60,9 +60,12 @@ namespace PelmeRia.Controllers.V9 {
           operationProgress.ExitCode = -1;
           operationProgress.SystemMessage = e.Message;
 
+          if(callbackOnOperationProgress == null)
+            throw;
+
         } finally {
           // The callback is told once at the end, with ExitCode 0 on success or -1 on error.
-          // Errors are logged and reported through the callback, not rethrown.
+          // Errors are logged and reported through the callback; without a callback they are rethrown.
           if(callbackOnOperationProgress != null)
             callbackOnOperationProgress(operationProgress);
         }
