@@ -824,10 +824,10 @@ namespace PelmeRia.Controllers.V9
 
             if (recOffset < 0)
             {
-                // Stepping back needs at least one earlier record before the current one. If the
-                // current record is the first in the table, null is returned instead of an empty
+                // Stepping back needs as many earlier records before the current one as the
+                // offset asks for. If there are fewer, null is returned instead of an empty
                 // result, so callers must handle both null and an empty PelmeRiaSensorData.
-                if (dataLoc < _Definitions.DefSensorRecord.GetRecordSize())
+                if (dataLoc < -(long)recOffset * _Definitions.DefSensorRecord.GetRecordSize())
                 {
                     return null;
                 }
