@@ -429,6 +429,14 @@ namespace PelmeRia.Controllers.V9
                 Connect();
 
                 byte oldAddress = _Address;
+                var oldSettings = this.Settings;
+                int oldLastEventOffset = LastEventOffset;
+                int oldNewEventOffset = NewEventOffset;
+                var oldConnectedDescriptor = connectedControllerDescriptor;
+                var oldConfiguredDescriptor = configuredControllerDescriptor;
+                var oldConnectedType = connectedControllerType;
+                var oldConnectedModel = connectedControllerModel;
+                var oldConnectedDeviceType = connectedDeviceType;
 
                 try
                 {
@@ -491,6 +499,14 @@ namespace PelmeRia.Controllers.V9
                 {
                     // The address set by the loop is replaced with the one held before the scan.
                     SetAddress(oldAddress); // Restore the old controller address.
+                    this.Settings = oldSettings;
+                    LastEventOffset = oldLastEventOffset;
+                    NewEventOffset = oldNewEventOffset;
+                    connectedControllerDescriptor = oldConnectedDescriptor;
+                    configuredControllerDescriptor = oldConfiguredDescriptor;
+                    connectedControllerType = oldConnectedType;
+                    connectedControllerModel = oldConnectedModel;
+                    connectedDeviceType = oldConnectedDeviceType;
                 }
             }
             catch
