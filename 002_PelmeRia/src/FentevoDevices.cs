@@ -56,7 +56,7 @@ namespace PelmeRia
 
             //first search by similarity
             deviceDescriptors = from jds in fentevoDevices where
-                                    controllerModel.Length > 1 && jds.controllerModel.Length > 1 
+                                    controllerModel.Length > 2 && jds.controllerModel.Length > 2 
                                     && Char.IsDigit(jds.controllerModel[0]) && jds.controllerModel.Substring(0, 3) == controllerModel.Substring(0, 3) select jds;
             if (deviceDescriptors.Any())
             {
@@ -73,7 +73,7 @@ namespace PelmeRia
                     //if there are more devices with the same model, use the one which was searched
                     if (deviceDescriptors.Count() > 1 && expectedDevice.controllerType != ControllerType.Default)
                     {
-                        resultDevice = deviceDescriptors.FirstOrDefault(jds => jds.controllerType == expectedDevice.controllerType);
+                        resultDevice = deviceDescriptors.Where(jds => jds.controllerType == expectedDevice.controllerType).DefaultIfEmpty(defaultDevice).First();
                     }
                     else resultDevice = deviceDescriptors.FirstOrDefault();
 
