@@ -194,7 +194,7 @@ namespace PelmeRia
                     throw new FentevoExceptionCommunication("Serial port read error " + e.ToString());
                 }
             }
-            _SerialPort.Read(data, offset, qty);
+            qty = _SerialPort.Read(data, offset, Math.Min(qty, data.Length - offset));
             return qty;
         }
 
