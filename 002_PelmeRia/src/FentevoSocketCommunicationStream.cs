@@ -115,6 +115,10 @@ namespace PelmeRia
 				catch (ObjectDisposedException ex)
 				{
 					logger.LogMessage(Message.CommunicationFailed, "Socket write failed. IP=" + hostname + ":" + port.ToString(), "", "Write");
+					if (i >= retry)
+					{
+						throw;
+					}
 				}
 				catch (SocketException se)
 				{
@@ -127,6 +131,10 @@ namespace PelmeRia
 						{
 							throw new TimeoutException();
 						}
+					}
+					if (i >= retry)
+					{
+						throw;
 					}
 				}
 				catch (Exception ex)
