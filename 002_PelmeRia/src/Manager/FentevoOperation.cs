@@ -856,11 +856,11 @@ namespace PelmeRia.Manager
         {
             // A default DateTime means "now". It is resolved at execution time rather than when
             // the job is built, so time spent waiting in the queue is not lost. The resolved value
-            // is written back into Date, so a retried or reactivated run sends the first run's
-            // time again.
-            if (Date == new DateTime()) Date = DateTime.Now;
+            // is kept in a local, so a retried or reactivated run resolves the current time again.
+            DateTime date = Date;
+            if (date == new DateTime()) date = DateTime.Now;
 
-            controller.SetTime(Date, ProtocolReader, ProtocolReaderAddress);
+            controller.SetTime(date, ProtocolReader, ProtocolReaderAddress);
 
             return "Time sent!";
         }
