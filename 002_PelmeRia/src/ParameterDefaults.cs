@@ -1072,7 +1072,7 @@ namespace PelmeRia
                     // The //item path searches the whole document, not just this param. It works
                     // because every item in the serial template belongs to the Port select, so the
                     // hard-coded COM list is cleared before the real names are added.
-                    foreach (XmlNode item in xExistingNode.SelectNodes("//item"))
+                    foreach (XmlNode item in xExistingNode.SelectNodes("//item").Cast<XmlNode>().ToList())
                     {
                         xExistingNode.RemoveChild(item);
                     }
