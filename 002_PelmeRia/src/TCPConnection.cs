@@ -28,6 +28,7 @@ namespace PelmeRia
         /// </summary>
         public TCPConnection()
         {
+            logger = MessageLogFactory.GetMessageLogger();
         }
 
         /// <summary>
@@ -102,7 +103,7 @@ namespace PelmeRia
             {
                 // Only waits when asked to; otherwise the connect continues in the background and
                 // Send or Receive waits later.
-                if (!connect.AsyncWaitHandle.WaitOne(this.timeout, true))
+                if (!connect.AsyncWaitHandle.WaitOne(this.timeout > 0 ? this.timeout : Timeout.Infinite, true))
                 {
                     throw new SocketException((int)SocketError.TimedOut);
                 }
@@ -175,7 +176,7 @@ namespace PelmeRia
                     socket.Shutdown(SocketShutdown.Both);
                 }
 
-                socket.Close(this.timeout);
+                socket.Close(this.timeout / 1000);
 
                 // Blocks the caller for the whole timeout after closing, so each reconnect costs
                 // at least that long.
