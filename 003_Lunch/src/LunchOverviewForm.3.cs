@@ -31,11 +31,10 @@ namespace Lunch
                 // first two characters are kept.
                 decimal newPrice = decimal.Parse(price.Substring(0, priceSeparatorIndex + 3));
 
-                // SelectedText replaces the highlighted text in each combo box's edit area instead
-                // of selecting a list item, so the copied values appear as typed text.
-                cbSupplierMenu.SelectedText = selectedDistributer;
-                cbbMenuLocation.SelectedText = selectedPlace;
-                cbbMenuInterval.SelectedText = selectedInterval;
+                // The copied values select the matching list items in each combo box.
+                cbSupplierMenu.SelectedItem = selectedDistributer;
+                cbbMenuLocation.Text = selectedPlace;
+                cbbMenuInterval.Text = selectedInterval;
                 nudMenuPrice.Value = newPrice;
                 btnAddSaveLunch.Enabled = true;
 
@@ -383,9 +382,9 @@ namespace Lunch
                 // it. Id 0 is also sent when no menu matches the text.
                 if (cbChangeChosenLunch.SelectedIndex != 0)
                 {
-                    // The menu is matched on its full Date, not on Date.Date, so a menu stored
-                    // with a time part is not found and id 0 is sent.
-                    LunchMenu lmenu = lunchMenus.FirstOrDefault(lm => lm.LunchDesc == cbChangeChosenLunch.Text && lm.Date == day && lm.IntervalId == interval.Id && lm.PlaceId == place.Id);
+                    // The menu is matched on its calendar day, so a time part in the stored date
+                    // is ignored.
+                    LunchMenu lmenu = lunchMenus.FirstOrDefault(lm => lm.LunchDesc == cbChangeChosenLunch.Text && lm.Date.Date == day && lm.IntervalId == interval.Id && lm.PlaceId == place.Id);
                     lunchMenuID = lmenu?.Id ?? 0;
                 }
 
@@ -455,7 +454,7 @@ namespace Lunch
                 {
                     // Menus are matched by description, so two menus with the same description on
                     // one day, place and interval both resolve to the first one found.
-                    LunchMenu lmenu = lunchMenus.FirstOrDefault(lm => lm.LunchDesc == cbChangeChosenLunch.Text && lm.Date == day && lm.IntervalId == interval.Id && lm.PlaceId == place.Id);
+                    LunchMenu lmenu = lunchMenus.FirstOrDefault(lm => lm.LunchDesc == cbChangeChosenLunch.Text && lm.Date.Date == day && lm.IntervalId == interval.Id && lm.PlaceId == place.Id);
                     lunchMenuID = lmenu?.Id ?? 0;
                 }
 
@@ -472,10 +471,9 @@ namespace Lunch
         {
             cbChangeChosenLunch.Items.Clear();
             cbChangeChosenLunch.Items.Add(TranslationManager.Translate("lunch_cancel_ordered_lunch", "Cancel ordered Lunch", language));
-            if (lunchMenus != null && cbLunchChange.SelectedIndex >= 0)
+            if (lunchMenus != null && cbLunchChange.SelectedIndex >= 0 && lunchPlaces.Any(lp => lp.Name == cbLocationChanges.Text))
             {
-                // A location name not found in lunchPlaces makes FirstOrDefault return null, and
-                // reading Id then throws.
+                // Menus are listed only when the location name is found in lunchPlaces.
                 int locationId = lunchPlaces.FirstOrDefault(lp => lp.Name == cbLocationChanges.Text).Id;
                 int intervalId = lunchIntervals.FirstOrDefault(li => li.Name == cbLunchChange.Text).Id;
                 

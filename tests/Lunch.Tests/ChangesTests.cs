@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Fentevo.Application.Repositories;
@@ -48,6 +49,21 @@ namespace Lunch.Tests
                 app.Click("btnEaten_Click");
                 Assert.Equal(users, DataStore.Data.Meals.Where(m => m.ActualMenuId == 3 && m.Status == LunchUserSelectedMeal.LunchStatus.VoteForMeal).Select(m => m.UserId).OrderBy(i => i));
                 Assert.Equal(new[] { "Notification: Changed ordered lunch for selected users", "Notification: Changed served lunch for selected users" }, app.Messages);
+            }
+        }
+
+        [Fact]
+        public void OrderAndAteForAMenuStoredWithATimeOfDay()
+        {
+            using (LunchApp app = new LunchApp())
+            {
+                app.Get<List<LunchMenu>>("lunchMenus").Single(m => m.Id == 3).Date = new DateTime(2026, 12, 15, 11, 30, 0);
+                Choose(app, 0, false, "Zupan Maja", "Kovac Petra");
+                app.Get<ComboBox>("cbChangeChosenLunch").SelectedIndex = 1;
+                app.Click("btnOrdered_Click");
+                Assert.Equal(new[] { 1, 3, 5 }, OrderedBy(3));
+                app.Click("btnEaten_Click");
+                Assert.Equal(new[] { 3, 5 }, DataStore.Data.Meals.Where(m => m.ActualMenuId == 3).Select(m => m.UserId).OrderBy(i => i));
             }
         }
 
