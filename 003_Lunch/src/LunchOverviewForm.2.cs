@@ -302,6 +302,8 @@ namespace Lunch
                     }
                     break;
             }
+
+            reportRemap = remap;
         }
 
         public void LoadDepartmentsToList(ref ListBox lb)
@@ -449,11 +451,10 @@ namespace Lunch
                 return;
             List<int> users = new List<int>();
             int usersSelectionIndex = cbReportUsers.SelectedIndex;
-            // remap must have been built for lbxReportUsers. The other user list box writes the
-            // same field, and an index would then map to ids from that list.
+            // reportRemap is kept for lbxReportUsers whenever that list is filled.
             foreach (int ind in lbxReportUsers.SelectedIndices)
             {
-                users.Add(remap[ind]);
+                users.Add(reportRemap[ind]);
             }
             int sid = -1;
             // Index 0 with super-hero rights stands for the user's own supplier.
@@ -529,7 +530,7 @@ namespace Lunch
             int usersSelectionIndex = cbReportUsers.SelectedIndex;
             foreach (int ind in lbxReportUsers.SelectedIndices)
             {
-                users.Add(remap[ind]);
+                users.Add(reportRemap[ind]);
             }
             int sid = -1;
             if (cbSuppliersReport.SelectedIndex == 0 && isSuperHero)

@@ -17,6 +17,7 @@ namespace Lunch
 {
     public partial class LunchOverviewForm : Form
     {
+        private int[] reportRemap;
         /// <summary>
         /// Prices one meal under the chosen rule. Every rule yields 0 when no menu matches, and a
         /// pricing type not listed here also yields 0.
@@ -286,6 +287,8 @@ namespace Lunch
                 default:
                     break;
             }
+
+            reportRemap = remap;
         }
 
         private void cbbScheduleInterval_SelectedIndexChanged(object sender, EventArgs e)
@@ -453,12 +456,11 @@ namespace Lunch
 
             int cbReportUsersIndex = cbReportUsers.SelectedIndex;
 
-            // Listbox indices are turned into ids through remap. The selection must therefore come
-            // from the list that remap was last filled for, since both filter handlers overwrite
-            // the same array.
+            // Listbox indices are turned into ids through reportRemap, which is kept for the
+            // report list when its filter is applied.
             foreach (int user in lbxReportUsers.SelectedIndices)
             {
-                reportUserIds.Add(remap[user]);
+                reportUserIds.Add(reportRemap[user]);
             }
 
             int supplierId = -1;

@@ -42,6 +42,26 @@ namespace Lunch.Tests
         }
 
         [Fact]
+        public void AReportTakesThePeopleChosenInItsOwnListAfterTheChangesListIsFiltered()
+        {
+            using (LunchApp app = new LunchApp())
+            {
+                app.Get<DateTimePicker>("dtpDateFromReport").Value = new DateTime(2026, 12, 14);
+                app.Get<DateTimePicker>("dtpDateToReport").Value = new DateTime(2026, 12, 15);
+                app.Get<ComboBox>("cbReportFormat").SelectedIndex = (int)FileFormat.csv;
+                app.Get<ComboBox>("cbReportUsers").SelectedIndex = 1;
+                ListBox list = app.Get<ListBox>("lbxReportUsers");
+                list.ClearSelected();
+                list.SetSelected(list.Items.IndexOf("Kovac Petra"), true);
+                app.Get<ComboBox>("cbUserChange").SelectedIndex = 2;
+                app.Get<TextBox>("tbxChangesFilterUsers").Text = "Night";
+                string[] files = ReportFiles.Written(() => app.Click("btnUserLunchReport_Click"));
+                Assert.Equal(new[] { "Kovac Petra" }, ReportFiles.Read(files.Single()).Skip(2).Select(r => r[0]));
+                File.Delete(files[0]);
+            }
+        }
+
+        [Fact]
         public void AReportWithoutAShiftForOnePlaceWarns()
         {
             using (LunchApp app = new LunchApp())
