@@ -428,7 +428,6 @@ namespace Lunch
             this.btnRemoveLunch.TabIndex = 44;
             this.btnRemoveLunch.Text = "&Briši meni";
             this.btnRemoveLunch.UseVisualStyleBackColor = true;
-            this.btnRemoveLunch.CursorChanged += new System.EventHandler(this.btnRemoveLunch_Click);
             this.btnRemoveLunch.Click += new System.EventHandler(this.btnRemoveLunch_Click);
             // 
             // btnIgnoreChanges
