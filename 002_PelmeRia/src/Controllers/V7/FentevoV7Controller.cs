@@ -1904,7 +1904,9 @@ namespace PelmeRia.Controllers.V7
             if (FentevoDevices.V7to9Controllers.Contains(controllerType))
 			{
 				// On V9 models the stored length also counts 6 more bytes. 3 intervals are stored
-				// as 9.
+				// as 9, so max is limited to 249 there.
+				if (max > 249)
+					throw new FentevoExceptionBadData("Too many intervals - max is 249, has " + max);
 				max += 6; // 4+1+1
 				maxt[0] = (byte)max;
 				MemoryWrite(FentevoV7Definitions.V9_ADDRESS_SETTINGS + _Definitions.V9DefSettings.GetAddressOf("TimeRecLng"), maxt);
