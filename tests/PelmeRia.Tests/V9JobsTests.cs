@@ -9,7 +9,7 @@ using Xunit;
 
 namespace PelmeRia.Tests
 {
-    /// <summary>Issue 5: each V9 job queued on a started manager, against the V9 stand-in.</summary>
+    /// <summary>Each V9 job queued on a started manager, against the V9 stand-in.</summary>
     [Collection("V9")]
     public class V9JobsTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace PelmeRia.Tests
 {
-    /// <summary>Issue 6: uploads, protocol cards, fingerprints, screen keypad, sensors, keys and card rules on the V9 stand-in.</summary>
+    /// <summary>Uploads, protocol cards, fingerprints, screen keypad, sensors, keys and card rules on the V9 stand-in.</summary>
     [Collection("V9")]
     public class V9MoreJobsTests
     {

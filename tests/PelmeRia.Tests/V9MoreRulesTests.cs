@@ -7,7 +7,7 @@ using Xunit;
 
 namespace PelmeRia.Tests
 {
-    /// <summary>Issue 6: packet splitting of uploads, protocol card records and fingerprint template outcomes.</summary>
+    /// <summary>Packet splitting of uploads, protocol card records and fingerprint template outcomes.</summary>
     [Collection("V9")]
     public class V9MoreRulesTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace PelmeRia.Tests
 {
-    /// <summary>Issue 5: the table encodings of access data and the decoding of events.</summary>
+    /// <summary>The table encodings of access data and the decoding of events.</summary>
     [Collection("V9")]
     public class V9RulesTests
     {
