@@ -33,8 +33,8 @@ namespace PelmeRia.Manager
             {
                 try
                 {
-                    GetEventsFrequency = Convert.ToInt32(this.Parameters.Get("EventsFetchDelay", true));
-                    if (GetEventsFrequency <= 0) GetEventsFrequency = 40;
+                    GetEventsDelay = Convert.ToInt32(this.Parameters.Get("EventsFetchDelay", true));
+                    if (GetEventsDelay <= 0) GetEventsDelay = 40;
                 }
                 catch (Exception ex)
                 {
@@ -56,7 +56,7 @@ namespace PelmeRia.Manager
         public String Protocol { get { return this.Parameters.Get("Protocol", true); } }
 
         // Functions for keeping track of Fetching Events from the harwdware
-        private int GetEventsFrequency = 40;
+        private int GetEventsDelay = 40;
         private DateTime LastGetEvents = DateTime.Now;
         private Boolean isOnTheFlyController = false;
         private Boolean savingEvents = false;
@@ -83,7 +83,7 @@ namespace PelmeRia.Manager
 
             // Fetching is skipped while events are still unsaved; after 10 s the delay is logged
             // once until ControlerEventsSaved clears it.
-            if (GetEventsFrequency == 0 || isOnTheFlyController || savingEvents)
+            if (GetEventsDelay == 0 || isOnTheFlyController || savingEvents)
             {
                 if (savingEvents && LastGetEvents.AddSeconds(10) < now && !savingEventsDelayLogged)
                 {
@@ -95,7 +95,7 @@ namespace PelmeRia.Manager
 
             // Frequency is in milliseconds, so 40 means at most one fetch per 40 ms; a clock set
             // back before LastGetEvents also forces a fetch.
-            return Math.Abs((now - LastGetEvents).TotalMilliseconds) > GetEventsFrequency || now < LastGetEvents;
+            return Math.Abs((now - LastGetEvents).TotalMilliseconds) > GetEventsDelay || now < LastGetEvents;
         }
 
         public void ControlerEventsSaved()

@@ -21,7 +21,7 @@ namespace PelmeRia.Manager
         /// Maps each operation to the controller id it is queued for. An operation instance can
         /// appear only once, because it is the key.
         /// </summary>
-        private Dictionary<FentevoOperationBase, int> List;
+        private Dictionary<FentevoOperationBase, int> Operations;
 
         /// <summary>
         /// Timeout je v milisekundah
@@ -38,7 +38,7 @@ namespace PelmeRia.Manager
         {
             logger = MessageLogFactory.GetMessageLogger();
 
-            List = list;
+            Operations = list;
             Timeout = timeout;
             JHM = jhm;
             Do();
@@ -51,8 +51,8 @@ namespace PelmeRia.Manager
         {
             logger = MessageLogFactory.GetMessageLogger();
 
-            List = new Dictionary<FentevoOperationBase, int>();
-            List[op] = cid;
+            Operations = new Dictionary<FentevoOperationBase, int>();
+            Operations[op] = cid;
             Timeout = timeout;
             JHM = jhm;
             Do();
@@ -72,7 +72,7 @@ namespace PelmeRia.Manager
             DateTime start = DateTime.Now;
 
             //Prenase vsa opravila v opravilno vrsto
-            foreach (var item in List)
+            foreach (var item in Operations)
             {
                 // A failed AddOperation is only logged. That operation stays PENDING, so the loop
                 // below waits on it until the full timeout runs out.
@@ -87,8 +87,8 @@ namespace PelmeRia.Manager
             }
 
             //Čaka 200ms dokler se operacija ne izvede
-            while (List.Count > 0 &&
-                   List.Any(o => o.Key.Status == FentevoOperationBase.STATUS_PENDING ||
+            while (Operations.Count > 0 &&
+                   Operations.Any(o => o.Key.Status == FentevoOperationBase.STATUS_PENDING ||
                                  o.Key.Status == FentevoOperationBase.STATUS_ACTIVE) &&
                                  DateTime.Now.Subtract(start).TotalMilliseconds <= Timeout)
             {
@@ -96,7 +96,7 @@ namespace PelmeRia.Manager
 
                 // Logs every operation on every 200 ms pass, so a long timeout with many
                 // operations writes many debug lines.
-                foreach (var item in List)
+                foreach (var item in Operations)
                 {
                     logger.LogMessage(Message.JHM_Debug, "Operation: " + item.Key.ToString() + "  status: " + item.Key.Status, item.Value.ToString(), "Do");
                 }

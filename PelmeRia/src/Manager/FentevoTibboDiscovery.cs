@@ -64,7 +64,7 @@ namespace PelmeRia.Manager
 
         public static List<DiscoveredSpider> GetAllNetDeviceList()
         {
-            var ipAddreses = new List<DiscoveredSpider>();
+            var devices = new List<DiscoveredSpider>();
 
             //Loop through all network interface
             foreach (var networkInterface in NetworkInterface.GetAllNetworkInterfaces()
@@ -74,20 +74,20 @@ namespace PelmeRia.Manager
                 foreach (var ipAddress in currIpProp.UnicastAddresses.Where(ua => !IPAddress.IsLoopback(ua.Address) && ua.Address.AddressFamily == AddressFamily.InterNetwork))
                 {
                     // The DHCP flag given is that of the local interface, not of the device.
-                    ipAddreses.AddRange(GetAllTibboNetDeviceList(ipAddress.Address.ToString(), currIpProp.GetIPv4Properties().IsDhcpEnabled));
+                    devices.AddRange(GetAllTibboNetDeviceList(ipAddress.Address.ToString(), currIpProp.GetIPv4Properties().IsDhcpEnabled));
                 }
 
             }
 
             // Sorted by MAC, then by local address, so a device seen from several interfaces gives
             // adjacent entries.
-            var orderedList = ipAddreses.OrderBy(t => t.MAC).ThenBy(t => t.ConnectedFromIP).ToList();
+            var orderedList = devices.OrderBy(t => t.MAC).ThenBy(t => t.ConnectedFromIP).ToList();
             return orderedList;
         }
 
         public static List<DiscoveredSpider> GetNetDeviceListByMac(string macAddress)
         {
-            List<DiscoveredSpider> ipAddreses = new List<DiscoveredSpider>();
+            List<DiscoveredSpider> devices = new List<DiscoveredSpider>();
             var formattedMacAddress = FormatTibboMAC(macAddress);
 
             // An unformattable MAC gives an empty list without sending anything.
@@ -119,13 +119,13 @@ namespace PelmeRia.Manager
                             device.ConnectedFromIP = curIp;
                             device.ConnectedFromIPisDhcp = string.Empty;
                         }
-                        ipAddreses.Add(device);
+                        devices.Add(device);
                     }
 
                 }
             }
 
-            var orderedList = ipAddreses.OrderBy(t => t.MAC).ThenBy(t => t.ConnectedFromIP).ToList();
+            var orderedList = devices.OrderBy(t => t.MAC).ThenBy(t => t.ConnectedFromIP).ToList();
             return orderedList;
         }
 
@@ -390,7 +390,7 @@ namespace PelmeRia.Manager
         /// <returns></returns>
         public static List<DiscoveredSpider> GetAllTibboNetDeviceList(string networkInterfaceIp = "127.0.0.1", bool networkInterfaceIsDHCP = false)
         {
-            var ipAddreses = new List<DiscoveredSpider>();
+            var devices = new List<DiscoveredSpider>();
             // Only replies starting with 'A' are kept; the MAC is the text after that letter up to
             // the first '/'.
             var initMacAddresses = SendReceiveUDP("X", networkInterfaceIp).Where(s => s.Substring(0, 1) == "A");
@@ -418,11 +418,11 @@ namespace PelmeRia.Manager
                         device.ConnectedFromIP = networkInterfaceIp;
                         device.ConnectedFromIPisDhcp = string.Empty;
                     }
-                    ipAddreses.Add(device);
+                    devices.Add(device);
                 }
             }
 
-            return ipAddreses;
+            return devices;
         }
 
         public static DiscoveredSpider GetTibboNetDeviceSettings(string macAddress, string networkInterfaceIp, bool networkInterfaceIsDHCP)

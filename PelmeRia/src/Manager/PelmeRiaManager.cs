@@ -646,7 +646,7 @@ namespace PelmeRia.Manager
             List<PelmeRiaDiscoveryController> controllers = new List<PelmeRiaDiscoveryController>();
 
             // Call ping on communication line
-            OperationProgress oPing = new OperationProgress();
+            OperationProgress progress = new OperationProgress();
 
             // the Bus value is either "Controller" or "Reader"
             Boolean isReader = (commLine.Bus == "Reader");
@@ -772,15 +772,15 @@ namespace PelmeRia.Manager
                                 {
                                     // convert the DeviceType to its text repr, if the DeviceType is not valid, leave it as number
                                     string deviceType = settingsData.Get("DeviceType", true);
-                                    int readerTypeNumber;
-                                    if (int.TryParse(deviceType, out readerTypeNumber))
+                                    int deviceTypeNumber;
+                                    if (int.TryParse(deviceType, out deviceTypeNumber))
                                     {
-                                        if (Enum.IsDefined(typeof(ControllerDeviceType), readerTypeNumber))
+                                        if (Enum.IsDefined(typeof(ControllerDeviceType), deviceTypeNumber))
                                         {
                                             // Known numeric device types are turned into their
                                             // enum names. Unknown numbers or non-numeric text stay
                                             // as reported.
-                                            deviceType = ((ControllerDeviceType)readerTypeNumber).ToString();
+                                            deviceType = ((ControllerDeviceType)deviceTypeNumber).ToString();
                                         }
                                     }
 
@@ -815,8 +815,8 @@ namespace PelmeRia.Manager
                     {
                         // Progress counts completed addresses. Example: after 3 of 4 addresses it
                         // is (3 * 100.0) / 4 = 75.
-                        oPing.Progress = (int)(((i + 1) * 100.0f) / rtbusAddresses.Length);
-                        progressCallback(oPing);
+                        progress.Progress = (int)(((i + 1) * 100.0f) / rtbusAddresses.Length);
+                        progressCallback(progress);
                     }
                 }
             }
@@ -825,11 +825,11 @@ namespace PelmeRia.Manager
 
             }
 
-            oPing.Progress = 100;
-            oPing.ExitCode = 0;
+            progress.Progress = 100;
+            progress.ExitCode = 0;
             if (progressCallback != null)
             {
-                progressCallback(oPing);
+                progressCallback(progress);
             }
 
             return controllers;
