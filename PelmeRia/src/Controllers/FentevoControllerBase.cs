@@ -912,9 +912,9 @@ namespace PelmeRia.Controllers
             bool fpsecLevelFound = data.TryGetValue("FingerSecurityLevel", out var fpsecLevelS);
             bool pro3ModeFound = data.TryGetValue("Flags3PProtectionMode", out var pro3ModeS);
             bool useIf3ProFailsFound = data.TryGetValue("FlagsUseSerialNoIf3ProFails", out var useIf3ProFailsS);
-            bool timeAtuseenSearchFound = data.TryGetValue("TimeEnergyFor", out var timeAtUseenSearchS);
+            bool energyForFound = data.TryGetValue("TimeEnergyFor", out var energyForS);
             
-            bool v7disable = data.TryGetValue("FlagsDisableV7", out var v7disableFlagS);
+            bool disableV7Found = data.TryGetValue("FlagsDisableV7", out var disableV7S);
             bool backlightSensorThresholdFound = data.TryGetValue("BacklightSensorThreshold", out var backlightSensorThresholdS);
             bool backlightBrightnessDayFound = data.TryGetValue("BacklightBrightnessDay", out var backlightBrightnessDayS);
             bool backlightBrightnessNightFound = data.TryGetValue("BacklightBrightnessNight", out var backlightBrightnessNightS);
@@ -934,7 +934,7 @@ namespace PelmeRia.Controllers
             bool pro3protmode = false;
             bool pro3protSerial = false;
             bool disableV7 = false;
-            UInt16 timeAtUssen = 32;
+            UInt16 energyFor = 32;
             byte backlightSensorThreshold = 150;
             byte backlightBrightnessDay = 100;
             byte backlightBrightnessNight = 10;
@@ -967,10 +967,10 @@ namespace PelmeRia.Controllers
                 throw new ApplicationException("Flags3PProtectionMode not in range: " + pro3ModeS);
             if (useIf3ProFailsFound && !bool.TryParse(useIf3ProFailsS, out pro3protSerial))
                 throw new ApplicationException("FlagsUseUIDif3PROfails not in range: " + useIf3ProFailsS);
-            if (v7disable && !bool.TryParse(v7disableFlagS, out disableV7))
-                throw new ApplicationException("FlagsDisableV7 not in range: " + v7disableFlagS);
-            if (timeAtuseenSearchFound && !ushort.TryParse(timeAtUseenSearchS, out timeAtUssen))
-                throw new ApplicationException("TimeEnergyFor not in range: " + timeAtUseenSearchS);
+            if (disableV7Found && !bool.TryParse(disableV7S, out disableV7))
+                throw new ApplicationException("FlagsDisableV7 not in range: " + disableV7S);
+            if (energyForFound && !ushort.TryParse(energyForS, out energyFor))
+                throw new ApplicationException("TimeEnergyFor not in range: " + energyForS);
             if (backlightSensorThresholdFound && !byte.TryParse(backlightSensorThresholdS, out backlightSensorThreshold))
                 throw new ApplicationException($"BacklightSensorThreshold not in range: {backlightSensorThreshold}");
             // Brightness is a percentage, so both byte values are limited to 0..100.
@@ -1062,7 +1062,7 @@ namespace PelmeRia.Controllers
                 }
             }
 
-            if (v7disable)
+            if (disableV7Found)
             {
                 // The V7-disable flag is bit 0x10 at byte 44 of the fixed block.
                 int offset = FentevoV9Definitions.OFFSET_SYSTEM_SETUP_FIXED + 44;
@@ -1074,12 +1074,12 @@ namespace PelmeRia.Controllers
                 }
             }
 
-            if (timeAtuseenSearchFound)
+            if (energyForFound)
             {
                 var offset = FentevoV9Definitions.OFFSET_SYSTEM_SETUP_TIMES;
 
                 // Convert the time to tenths of seconds.
-                var valueToSet = (UInt16)(timeAtUssen * 10);
+                var valueToSet = (UInt16)(energyFor * 10);
 
                 // Written as a 16-bit value in host byte order at the start of the times block.
                 this.MemoryWrite(FentevoSDKV9.SDKV9TableM.Settings, offset, BitConverter.GetBytes(valueToSet));
@@ -1429,21 +1429,21 @@ namespace PelmeRia.Controllers
                     var p2 = (byte)(((value & 0b00001100) >> 2) * 85);           //p2
                     var p3 = (byte)(((value & 0b00000011) >> 0) * 85);           //p3
 
-                    const int bitmap10Th = 12;
-                    var i10 = i * bitmap10Th;
-                    toRGBmap[i10] = p0;     // R
-                    toRGBmap[i10 + 1] = p0;     // G
-                    toRGBmap[i10 + 2] = p0;     // B
-                    toRGBmap[i10 + 3] = p1;     //R
-                    toRGBmap[i10 + 4] = p1;     //G
-                    toRGBmap[i10 + 5] = p1;     //B
+                    const int bytesPerSourceByte = 12;
+                    var outIndex = i * bytesPerSourceByte;
+                    toRGBmap[outIndex] = p0;     // R
+                    toRGBmap[outIndex + 1] = p0;     // G
+                    toRGBmap[outIndex + 2] = p0;     // B
+                    toRGBmap[outIndex + 3] = p1;     //R
+                    toRGBmap[outIndex + 4] = p1;     //G
+                    toRGBmap[outIndex + 5] = p1;     //B
 
-                    toRGBmap[i10 + 6] = p2;     //R
-                    toRGBmap[i10 + 7] = p2;     //G
-                    toRGBmap[i10 + 8] = p2;     //B
-                    toRGBmap[i10 + 9] = p3;     //R
-                    toRGBmap[i10 + 10] = p3;     //G
-                    toRGBmap[i10 + 11] = p3;     //B
+                    toRGBmap[outIndex + 6] = p2;     //R
+                    toRGBmap[outIndex + 7] = p2;     //G
+                    toRGBmap[outIndex + 8] = p2;     //B
+                    toRGBmap[outIndex + 9] = p3;     //R
+                    toRGBmap[outIndex + 10] = p3;     //G
+                    toRGBmap[outIndex + 11] = p3;     //B
                 }
 
 

@@ -558,7 +558,7 @@ namespace PelmeRia.Controllers.StandaloneReader
         /// Reverses the bit order of the low byte. For example, 0x01 gives 0x80 and 0x0D gives
         /// 0xB0.
         /// </summary>
-        private byte RotateBits(int ib)
+        private byte ReverseBits(int ib)
         {
             byte b =(byte)ib;
             byte o = 0;
@@ -589,7 +589,7 @@ namespace PelmeRia.Controllers.StandaloneReader
                 int decUID = Int32.Parse(Convert.ToChar(receivedUIDnum[5]).ToString() + Convert.ToChar(receivedUIDnum[6]).ToString() + Convert.ToChar(receivedUIDnum[7]).ToString() + Convert.ToChar(receivedUIDnum[8]).ToString() + Convert.ToChar(receivedUIDnum[9]).ToString() + Convert.ToChar(receivedUIDnum[10]).ToString(), System.Globalization.NumberStyles.AllowHexSpecifier);
                 // Each of the three bytes is bit-reversed in place and the byte order is kept. For
                 // example, 0x010203 becomes 0x8040C0, reported as 8405184.
-                decUID = ((RotateBits((decUID & 0xFF0000)>>16)<<16) + (RotateBits((decUID & 0x00FF00)>>8)<<8) + (RotateBits(decUID & 0x0000FF)));
+                decUID = ((ReverseBits((decUID & 0xFF0000)>>16)<<16) + (ReverseBits((decUID & 0x00FF00)>>8)<<8) + (ReverseBits(decUID & 0x0000FF)));
                 uidNum = decUID.ToString();
             }
             else if(readBytes == 19)

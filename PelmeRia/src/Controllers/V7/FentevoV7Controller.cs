@@ -1770,8 +1770,8 @@ namespace PelmeRia.Controllers.V7
 
             byte[] bin;
 
-            FentevoYUAsciiEncoding JTest = new FentevoYUAsciiEncoding();
-            bin = JTest.GetBytesChangeYU(UserName);
+            FentevoYUAsciiEncoding encoding = new FentevoYUAsciiEncoding();
+            bin = encoding.GetBytesChangeYU(UserName);
 
             System.Numerics.BigInteger bi = new System.Numerics.BigInteger();
             int c = 0;
@@ -2450,8 +2450,8 @@ namespace PelmeRia.Controllers.V7
 		{
 			// Doors map to output bits: door 1 is 0x01 and door 3 is 0x04. Only doors 1-8 fit in
 			// the status byte.
-			byte doorStatus = (byte)(1 << (door - 1));
-			if ((StatusAllOutput & doorStatus) > 0)
+			byte mask = (byte)(1 << (door - 1));
+			if ((StatusAllOutput & mask) > 0)
 			{
 				return PelmeRiaDoorStatus.OPENED;
 			}
@@ -2690,8 +2690,8 @@ namespace PelmeRia.Controllers.V7
 				// get reader number
 				jev.Reader = (byte)_Definitions.DefEvent.GetValue(recv, "Reader");
 				// get card
-				byte[] cardSizeAsByte = (byte[])_Definitions.DefEvent.GetValue(recv, "Card", 3);
-				int cardNumberAsInt = cardSizeAsByte[0] * 256 * 256 + cardSizeAsByte[1] * 256 + cardSizeAsByte[2];
+				byte[] cardBytes = (byte[])_Definitions.DefEvent.GetValue(recv, "Card", 3);
+				int cardNumberAsInt = cardBytes[0] * 256 * 256 + cardBytes[1] * 256 + cardBytes[2];
 				jev.UserToken = cardNumberAsInt.ToString();
 
 				// get key and event if keypad was used
@@ -3006,12 +3006,12 @@ namespace PelmeRia.Controllers.V7
 			UserLength = Convert.ToByte(settings.Get("CardLng"));
 
 			// Only the first 10 user records are read.
-			int userLength = 10;
-			byte[] userBinary = MemoryRead(FentevoV7Definitions.ADDRESS_USERS, userLength * UserLength);
+			int userCount = 10;
+			byte[] userBinary = MemoryRead(FentevoV7Definitions.ADDRESS_USERS, userCount * UserLength);
 
 			_Definitions.DefUser.SetRecordSize(UserLength);
 			_Definitions.DefUser.FirstRecord();
-			for (int var = 1; var <= userLength; var++)
+			for (int var = 1; var <= userCount; var++)
 			{
 				FentevoData d = new FentevoData();
 				byte[] cardBinary = new byte[3];
@@ -3315,12 +3315,12 @@ namespace PelmeRia.Controllers.V7
 					_Definitions.V9DefScreenKeyboard.FirstRecord();
 					foreach (PelmeRiaScrKeypadButton b in keypadButtons)
 					{
-						int szKeyNumber = 0;
+						int textNumber = 0;
 
 						// change text
 						if (b.ButtonType == 3)
 						{
-							szKeyNumber = b.TextNum;
+							textNumber = b.TextNum;
 							// A type-3 button also sets the key text and background colours. With
 							// several such buttons the last one wins.
 							backGroundColor = b.FGColor;
@@ -3330,9 +3330,9 @@ namespace PelmeRia.Controllers.V7
 						{
 							// Other buttons take their text number from keypadTextMap. Unmapped
 							// type-4 buttons get 20 + KeyCode, and the rest get 0.
-							if (!keypadTextMap.TryGetValue(b.Id, out szKeyNumber) && b.ButtonType == 4)
+							if (!keypadTextMap.TryGetValue(b.Id, out textNumber) && b.ButtonType == 4)
 							{
-								szKeyNumber = 20 + b.KeyCode;
+								textNumber = 20 + b.KeyCode;
 							}
 						}
 
@@ -3345,7 +3345,7 @@ namespace PelmeRia.Controllers.V7
 						_Definitions.V9DefScreenKeyboard.SetValue(ref buffer, "SKbdPosY", b.PosY);
 						_Definitions.V9DefScreenKeyboard.SetValue(ref buffer, "SKbdLenX", b.LenX);
 						_Definitions.V9DefScreenKeyboard.SetValue(ref buffer, "SKbdLenY", b.LenY);
-						_Definitions.V9DefScreenKeyboard.SetValue(ref buffer, "SKbdTextNum", szKeyNumber);
+						_Definitions.V9DefScreenKeyboard.SetValue(ref buffer, "SKbdTextNum", textNumber);
 						_Definitions.V9DefScreenKeyboard.SetValue(ref buffer, "SKbdCharCode", b.CharCode);
 						_Definitions.V9DefScreenKeyboard.SetValue(ref buffer, "SKbdKeyCode", b.KeyCode);
 						_Definitions.V9DefScreenKeyboard.SetValue(ref buffer, "SKbdBtnFunction", b.BtnFunction);
@@ -3479,11 +3479,11 @@ namespace PelmeRia.Controllers.V7
 			ClearTable(FentevoV7Definitions.TABLE_KEY_TYPES);
 			Log(Message.INFO, "Table KeyTypes cleared", "SetData", DeviceId);
 
-			byte[] bufferHolidays = new byte[_Definitions.DefKeyTypes.GetRecordSize()];
+			byte[] keyTypesData = new byte[_Definitions.DefKeyTypes.GetRecordSize()];
 
-			for (int i = 0; i < bufferHolidays.Length; i++)
+			for (int i = 0; i < keyTypesData.Length; i++)
 			{
-				bufferHolidays[i] = 0;
+				keyTypesData[i] = 0;
 			}
 
 			//# always set to regular
@@ -3505,10 +3505,10 @@ namespace PelmeRia.Controllers.V7
 					aux = Convert.ToByte(keyType);
 				}
 
-				_Definitions.DefKeyTypes.SetValue(ref bufferHolidays, "KeyType_" + i, aux);
+				_Definitions.DefKeyTypes.SetValue(ref keyTypesData, "KeyType_" + i, aux);
 			}
 
-			MemoryWrite(FentevoV7Definitions.ADDRESS_KEY_TYPES, bufferHolidays);
+			MemoryWrite(FentevoV7Definitions.ADDRESS_KEY_TYPES, keyTypesData);
 			Log(Message.INFO, "SetKeyTypes completed!", "SetKeyTypes", DeviceId);
 		}
 		#endregion

@@ -451,14 +451,14 @@ namespace PelmeRia.Controllers.V9
 
         public PelmeRiaProtocolCardStatus FormatProtocolCard(ulong cardSerial)
         {
-            PelmeRiaProtocolCardStatus bals = CheckProtocolCard(cardSerial, ProtocolCardType.Unknown);
+            PelmeRiaProtocolCardStatus cardStatus = CheckProtocolCard(cardSerial, ProtocolCardType.Unknown);
 
-            ProtocolCardType type = bals.CardType;
-            cardSerial = bals.CardSerial;
+            ProtocolCardType type = cardStatus.CardType;
+            cardSerial = cardStatus.CardSerial;
 
-            bals = ExecuteProtocolCardCommand(true, cardSerial, type, ProtocolCardCommand.Clear, ProtocolCardApplication.Unknown, ProtocolCardFile.Unknown, ProtocolCardFileType.Unknown);
+            cardStatus = ExecuteProtocolCardCommand(true, cardSerial, type, ProtocolCardCommand.Clear, ProtocolCardApplication.Unknown, ProtocolCardFile.Unknown, ProtocolCardFileType.Unknown);
 
-            return bals;
+            return cardStatus;
         }
     }
 }

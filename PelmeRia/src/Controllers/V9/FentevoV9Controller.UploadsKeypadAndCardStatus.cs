@@ -180,7 +180,7 @@ namespace PelmeRia.Controllers.V9 {
         int textColor = 0xFFFFFF;
         int backgrColor = 0x000000;
 
-        int textAddress;
+        int textNumber;
 
         // The button table is rewritten only when both buttons and a text map are given; otherwise
         // the existing keypad table is kept.
@@ -198,12 +198,12 @@ namespace PelmeRia.Controllers.V9 {
 
           foreach(PelmeRiaScrKeypadButton button in keypadButtons) {
 
-            textAddress = 0;
+            textNumber = 0;
 
             // Msg buttons take their text number directly, and the last one also sets the global
             // text and background colours used below.
             if(button.ButtonType == (byte)ScrKeypadButtonType.Msg) {
-              textAddress = button.TextNum;
+              textNumber = button.TextNum;
               backgrColor = button.FGColor;
               textColor = button.TXTColor;
 
@@ -211,8 +211,8 @@ namespace PelmeRia.Controllers.V9 {
 
               // A Function button with no mapped text falls back to text 20 plus its key code,
               // e.g. key code 3 gives text 23. Other unmapped buttons keep text 0.
-              if(!keypadTextMap.TryGetValue(button.Id, out textAddress) && button.ButtonType == (byte)ScrKeypadButtonType.Function) {
-                textAddress = 20 + button.KeyCode;
+              if(!keypadTextMap.TryGetValue(button.Id, out textNumber) && button.ButtonType == (byte)ScrKeypadButtonType.Function) {
+                textNumber = 20 + button.KeyCode;
               }
 
             }
@@ -226,7 +226,7 @@ namespace PelmeRia.Controllers.V9 {
             _Definitions.DefScreenKeypad.SetValue(ref serializedData, "SKbdPosY", button.PosY);
             _Definitions.DefScreenKeypad.SetValue(ref serializedData, "SKbdLenX", button.LenX);
             _Definitions.DefScreenKeypad.SetValue(ref serializedData, "SKbdLenY", button.LenY);
-            _Definitions.DefScreenKeypad.SetValue(ref serializedData, "SKbdTextNum", textAddress);
+            _Definitions.DefScreenKeypad.SetValue(ref serializedData, "SKbdTextNum", textNumber);
             _Definitions.DefScreenKeypad.SetValue(ref serializedData, "SKbdCharCode", button.CharCode);
             _Definitions.DefScreenKeypad.SetValue(ref serializedData, "SKbdKeyCode", button.KeyCode);
             _Definitions.DefScreenKeypad.SetValue(ref serializedData, "SKbdBtnFunction", button.BtnFunction);

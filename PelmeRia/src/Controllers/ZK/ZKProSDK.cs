@@ -827,19 +827,19 @@ namespace PelmeRia.Controllers.ZK
         {
             try
             {
-                int Serial = 0;
+                int deviceNumber = 0;
 
                 Connect(); // just in case it was disconnected
 
-                if (!axCZKEM1.GetDeviceInfo(_Address, 2, ref Serial))
+                if (!axCZKEM1.GetDeviceInfo(_Address, 2, ref deviceNumber))
                 {
                     Log(Message.ERROR, "Error getting device info: " + ZKGetLastError(), "Check", 3);
                     // -2 is used both for a failed GetDeviceInfo and for a communication error,
                     // matching the documented "data error" code.
-                    Serial = -2; // error
+                    deviceNumber = -2; // error
                 }
 
-                return Serial;
+                return deviceNumber;
             }
             catch (TimeoutException)
             {
