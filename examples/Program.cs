@@ -50,8 +50,8 @@ namespace Example
 
             Run(manager, id, new FentevoOperationSetTime(DateTime.Now));
 
-            var weekdays = new PelmeRiaTimeInterval { Id = 1, From = new DateTime(2000, 1, 1, 7, 0, 0), To = new DateTime(2000, 1, 1, 19, 0, 0), Monday = true, Tuesday = true, Wednesday = true, Thursday = true, Friday = true, Saturday = true, Sunday = true };
-            var intervals = new Dictionary<Tuple<int, int, int, int, int>, PelmeRiaTimeInterval> { { Tuple.Create(1, 1, 0, 0, 0), weekdays } };
+            var everyDay = new PelmeRiaTimeInterval { Id = 1, From = new DateTime(2000, 1, 1, 7, 0, 0), To = new DateTime(2000, 1, 1, 19, 0, 0), Monday = true, Tuesday = true, Wednesday = true, Thursday = true, Friday = true, Saturday = true, Sunday = true };
+            var intervals = new Dictionary<Tuple<int, int, int, int, int>, PelmeRiaTimeInterval> { { Tuple.Create(1, 1, 0, 0, 0), everyDay } };
             var users = new List<PelmeRiaUser>();
             foreach (var user in new[] { Tuple.Create("1001", "Ana Novak"), Tuple.Create("1002", "Bor Kranjc") })
             {

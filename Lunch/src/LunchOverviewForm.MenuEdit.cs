@@ -37,20 +37,20 @@ namespace Lunch
             tbMenuDescription.Text = lunchDesc;
 
             string price = dgvMenus.Rows[modifiedMenuRow].Cells[6].Value.ToString();  // poljubljen karton zaradi vejice             
-            int tempPrice = price.IndexOf(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+            int priceSeparatorIndex = price.IndexOf(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
             // Keeps the text up to two characters after the current culture's decimal separator,
             // so "55,00 x" becomes "55,00". The price cell must contain the separator followed by
             // at least two characters, or Substring throws. decimal.Parse then uses the current
             // culture too.
-            decimal parsedPrice = decimal.Parse(price.Substring(0, tempPrice + 3));
+            decimal parsedPrice = decimal.Parse(price.Substring(0, priceSeparatorIndex + 3));
             nudMenuPrice.Value = parsedPrice; // := 55,00
 
             // The menu is found by matching every field read from the row, and its Id becomes
-            // selectedMenuIndex.
+            // selectedMenuId.
             LunchMenu selectedMenu = lunchMenus.FirstOrDefault(lm => lm.SupplierId == supplierId && lm.LunchDesc.Equals(lunchDesc) && lm.Title.Equals(lunchTitle)
                 && lm.PlaceId == locationId && lm.IntervalId == intervalId && lm.Date.Date == lunchDate.Date);
 
-            selectedMenuIndex = selectedMenu.Id;
+            selectedMenuId = selectedMenu.Id;
 
             btnAddSaveLunch.Enabled = true;
             btnIgnoreChanges.Enabled = true;

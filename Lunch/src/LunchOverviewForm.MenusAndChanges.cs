@@ -159,7 +159,7 @@ namespace Lunch
 
                 // selectedMenu is null when no menu matches, so this line throws and the catch
                 // below shows the load error.
-                selectedMenuIndex = selectedMenu.Id;
+                selectedMenuId = selectedMenu.Id;
                 // A clicked menu is shown read-only: only removal is enabled until editing is
                 // started.
                 btnAddSaveLunch.Enabled = false;

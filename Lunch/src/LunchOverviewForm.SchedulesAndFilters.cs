@@ -22,10 +22,10 @@ namespace Lunch
         /// Prices one meal under the chosen rule. Every rule yields 0 when no menu matches, and a
         /// pricing type not listed here also yields 0.
         /// </summary>
-        private decimal GetLunchPrice(List<LunchMenu> menus, LunchUserSelectedMeal meal, ReportBase.LunchPricingType price)
+        private decimal GetLunchPrice(List<LunchMenu> menus, LunchUserSelectedMeal meal, ReportBase.LunchPricingType pricingType)
         {
             decimal returnPrice = 0.00M;
-            switch (price)
+            switch (pricingType)
             {
                 case ReportBase.LunchPricingType.MenuBased:
                     // The price comes from the menu the person actually took, not the one ordered.
@@ -458,9 +458,9 @@ namespace Lunch
 
             // Listbox indices are turned into ids through reportRemap, which is kept for the
             // report list when its filter is applied.
-            foreach (int user in lbxReportUsers.SelectedIndices)
+            foreach (int selectedIndex in lbxReportUsers.SelectedIndices)
             {
-                reportUserIds.Add(reportRemap[user]);
+                reportUserIds.Add(reportRemap[selectedIndex]);
             }
 
             int supplierId = -1;
@@ -474,8 +474,7 @@ namespace Lunch
             }
             else
             {
-                int cbSuppliersReportIndex = distributers.FirstOrDefault(x => x.Value == cbSuppliersReport.Text).Key;
-                supplierId = cbSuppliersReportIndex;
+                supplierId = distributers.FirstOrDefault(x => x.Value == cbSuppliersReport.Text).Key;
             }
 
             Dictionary<int, List<int>> reportPlaceIntervalId = new Dictionary<int, List<int>>();

@@ -33,7 +33,7 @@ namespace Lunch
 
         private int numberOfDepartments = 0;
         private Operation MenuOperation;
-        private int selectedMenuIndex;
+        private int selectedMenuId;
         private Fentevo.FentevoLib.Logger.IMessageLog log = Fentevo.FentevoLib.Logger.MessageLogFactory.GetMessageLogger(typeof(LunchOverviewForm));
         public string language = "en";
         private String chooseSupplier = "Choose a supplier";
@@ -304,14 +304,14 @@ namespace Lunch
                 }
                 else
                 {
-                   // A negative selectedMenuIndex means no menu is selected, and the update is
+                   // A negative selectedMenuId means no menu is selected, and the update is
                    // skipped. The value is compared with menu Id, not a grid row position.
-                   if (selectedMenuIndex < 0)
+                   if (selectedMenuId < 0)
                     {}
                     else
                     {
                         // If no loaded menu has this Id, updMenu is null and the next line throws.
-                        LunchMenu updMenu = lunchMenus.FirstOrDefault(men => men.Id == selectedMenuIndex);
+                        LunchMenu updMenu = lunchMenus.FirstOrDefault(men => men.Id == selectedMenuId);
                         updMenu.Date = dtpMenuDate.Value.Date;
                         int supplierId = distributers.FirstOrDefault(x => x.Value == cbSupplierMenu.Text).Key;
                         updMenu.SupplierId = supplierId;
