@@ -74,7 +74,6 @@ namespace Lunch
             // Encoding.Default is the system ANSI code page, so the file is read in the code page
             // of the machine running the tool.
             StreamReader sr = new StreamReader(filename, System.Text.Encoding.Default);
-            List<LunchMenu> lunchMenus = new List<LunchMenu>();
             while (!sr.EndOfStream)
             {
                 string line = sr.ReadLine();
@@ -149,7 +148,6 @@ namespace Lunch
                         lunchMenu.Title = "";
                         LunchMenuRepository.AddLunchMenu(lunchMenu);
                     }
-                    lunchMenus.Add(lunchMenu);
                 }
             }
             sr.Close();
@@ -400,7 +398,6 @@ namespace Lunch
                             continue;
                         int timetableId = LocationData.FirstOrDefault(ld => ld.PlaceId == p.Id).TimetableId;
                         List<TimetableInterval> td = lunchLocationIntervals.Where(lli => lli.TimetableId == timetableId).ToList();
-                        List<Interval> lunchPlaceIntervals = new List<Interval>();
                         // placeIntervals is added to here rather than replaced, so intervals from
                         // earlier choices remain until the Distinct below.
                         if (placeIntervals == null)
@@ -477,7 +474,6 @@ namespace Lunch
             }
             else
             {
-                List<int> intervalIds = new List<int>();
                 int placeId = lunchPlaces.FirstOrDefault(lp => lp.Name == cbReportLocation.Text).Id;
                 plInt.Add(placeId, new List<int>());
                 // No selected shift means every shift listed for the place.
@@ -550,7 +546,6 @@ namespace Lunch
             }
             else
             {
-                List<int> intervalIds = new List<int>();
                 int placeId = lunchPlaces.FirstOrDefault(lp => lp.Name == cbReportLocation.Text).Id;
                 plInt.Add(placeId, new List<int>());
                 if (lbxLunchShift.SelectedItems.Count == 0)

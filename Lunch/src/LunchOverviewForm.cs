@@ -400,7 +400,6 @@ namespace Lunch
                         continue;
                     int timetableId = LocationData.FirstOrDefault(ld => ld.PlaceId == p.Id).TimetableId;
                     List<TimetableInterval> intervals = lunchLocationIntervals.Where(lli => lli.TimetableId == timetableId).ToList();
-                    List<Interval> its = new List<Interval>();
                     // The list is created lazily and never cleared, so calling this again keeps
                     // the earlier intervals.
                     if (lunchIntervals == null)
@@ -564,11 +563,7 @@ namespace Lunch
                 cbSuppliersReport.Items.Add(allSuppliers);
                 cbbSuppliersExport.Items.Add(allSuppliers);
             }
-            Dictionary<int, string> dist = new Dictionary<int, string>();
-            // The assignment just above creates a dictionary that is thrown away here. The map
-            // from id to name is replaced on each call.
-            dist = LunchSuppliersRepository.GetLunchSuppliers(supplierid);
-            distributers = dist;
+            distributers = LunchSuppliersRepository.GetLunchSuppliers(supplierid);
             foreach (KeyValuePair<int, string> company in distributers)
             {
                 cbSuppliersReport.Items.Add(company.Value);

@@ -455,7 +455,7 @@ namespace PelmeRia
 		{
 			foreach (String key in data.Keys)
 			{
-				this.Set(key, ((FentevoData)data)[key]);
+				this.Set(key, data[key]);
 			}
 		}
 

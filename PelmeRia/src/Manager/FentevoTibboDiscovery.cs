@@ -507,7 +507,7 @@ namespace PelmeRia.Manager
                         }
                         // Every settings session opened with "W" and "L" is closed with "O" here,
                         // even when some reads failed.
-                        var returnValue = SendReceiveSingleUDP("O", networkInterfaceIp, macAddress);
+                        SendReceiveSingleUDP("O", networkInterfaceIp, macAddress);
                         device = new DiscoveredSpider();
                         device.IPAddress = ipAddress;
                         device.Port = port;

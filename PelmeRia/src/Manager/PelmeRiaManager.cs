@@ -688,7 +688,6 @@ namespace PelmeRia.Manager
                     cl.StartOperationProcessing();
                 }
             }
-            int tempCommLineId = cl.GetCommLineId();
 
             try
             {

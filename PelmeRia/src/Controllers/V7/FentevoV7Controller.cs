@@ -1922,7 +1922,7 @@ namespace PelmeRia.Controllers.V7
 			DateTime start = DateTime.Now;
 			while (true)
 			{
-				if (Check((byte)_Address) >= 0)
+				if (Check(_Address) >= 0)
 				{
 					Log(Message.INFO, "Is back after " + DateTime.Now.Subtract(start).TotalMilliseconds + "ms", "WaitForController", DeviceId);
 					break;
@@ -1971,14 +1971,14 @@ namespace PelmeRia.Controllers.V7
 			// 2025 goes as 25.
 			DateTime t = TimeZoneInfo.ConvertTime(time, TimeZone);
 			_Definitions.DefSetTime.NewRecord();
-			_Definitions.DefSetTime.SetValue("Const", (int)4);
-			_Definitions.DefSetTime.SetValue("Const2", (int)51);
-			_Definitions.DefSetTime.SetValue("Year", (int)t.Year % 100);
-			_Definitions.DefSetTime.SetValue("Month", (int)t.Month);
-			_Definitions.DefSetTime.SetValue("Day", (int)t.Day);
-			_Definitions.DefSetTime.SetValue("Hour", (int)t.Hour);
-			_Definitions.DefSetTime.SetValue("Minute", (int)t.Minute);
-			_Definitions.DefSetTime.SetValue("Second", (int)t.Second);
+			_Definitions.DefSetTime.SetValue("Const", 4);
+			_Definitions.DefSetTime.SetValue("Const2", 51);
+			_Definitions.DefSetTime.SetValue("Year", t.Year % 100);
+			_Definitions.DefSetTime.SetValue("Month", t.Month);
+			_Definitions.DefSetTime.SetValue("Day", t.Day);
+			_Definitions.DefSetTime.SetValue("Hour", t.Hour);
+			_Definitions.DefSetTime.SetValue("Minute", t.Minute);
+			_Definitions.DefSetTime.SetValue("Second", t.Second);
 			_Definitions.DefSetTime.SetValue("DayOfWeek", t.DayOfWeek);
 
 			_Command.Build(_Address, _Definitions.DefSetTime.GetRecord());
@@ -2138,10 +2138,10 @@ namespace PelmeRia.Controllers.V7
 			_Definitions.DefMemoryPacketRead.NewRecord();
 			_Definitions.DefMemoryPacketRead.SetValue("Const", 6);
 			// The address goes out as three bytes. 70000 becomes A2 = 1, A1 = 17, A0 = 112.
-			_Definitions.DefMemoryPacketRead.SetValue("A2", (int)(address / 65536));
-			_Definitions.DefMemoryPacketRead.SetValue("A1", (int)((address % 65536) / 256));
-			_Definitions.DefMemoryPacketRead.SetValue("A0", (int)(address % 256));
-			_Definitions.DefMemoryPacketRead.SetValue("Length", (int)length);
+			_Definitions.DefMemoryPacketRead.SetValue("A2", address / 65536);
+			_Definitions.DefMemoryPacketRead.SetValue("A1", (address % 65536) / 256);
+			_Definitions.DefMemoryPacketRead.SetValue("A0", address % 256);
+			_Definitions.DefMemoryPacketRead.SetValue("Length", length);
 
 			int lenret = _Definitions.DefMemoryPacketRead.GetLastAffected();
 			byte[] packet = _Definitions.DefMemoryPacketRead.GetRecord();
@@ -2195,11 +2195,11 @@ namespace PelmeRia.Controllers.V7
 			Log(Message.INFO, "V7 Writing " + memory.Length + " bytes to controller, address: " + address.ToString("X8"), "MemoryPacketWrite", "CommLine");
 			_Definitions.DefMemoryPacketRead.NewRecord();
 			_Definitions.DefMemoryPacketRead.SetValue("Const", 5);
-			_Definitions.DefMemoryPacketRead.SetValue("A2", (int)(address / 65536));
-			_Definitions.DefMemoryPacketRead.SetValue("A1", (int)((address % 65536) / 256));
-			_Definitions.DefMemoryPacketRead.SetValue("A0", (int)(address % 256));
-			_Definitions.DefMemoryPacketRead.SetValue("Length", (int)memory.Length);
-			_Definitions.DefMemoryPacketRead.SetValue("Data", (byte[])memory);
+			_Definitions.DefMemoryPacketRead.SetValue("A2", address / 65536);
+			_Definitions.DefMemoryPacketRead.SetValue("A1", (address % 65536) / 256);
+			_Definitions.DefMemoryPacketRead.SetValue("A0", address % 256);
+			_Definitions.DefMemoryPacketRead.SetValue("Length", memory.Length);
+			_Definitions.DefMemoryPacketRead.SetValue("Data", memory);
 
 			int len = _Definitions.DefMemoryPacketRead.GetLastAffected();
 			byte[] packet = _Definitions.DefMemoryPacketRead.GetRecord();
@@ -2247,10 +2247,10 @@ namespace PelmeRia.Controllers.V7
 
 			_Definitions.DefMemoryCardWrite.NewRecord();
 			_Definitions.DefMemoryCardWrite.SetValue("Const", 9);
-			_Definitions.DefMemoryCardWrite.SetValue("A2", (int)(address / 65536));
-			_Definitions.DefMemoryCardWrite.SetValue("A1", (int)((address % 65536) / 256));
-			_Definitions.DefMemoryCardWrite.SetValue("A0", (int)(address % 256));
-			_Definitions.DefMemoryCardWrite.SetValue("Data", (byte[])memory);
+			_Definitions.DefMemoryCardWrite.SetValue("A2", address / 65536);
+			_Definitions.DefMemoryCardWrite.SetValue("A1", (address % 65536) / 256);
+			_Definitions.DefMemoryCardWrite.SetValue("A0", address % 256);
+			_Definitions.DefMemoryCardWrite.SetValue("Data", memory);
 
 			int len = _Definitions.DefMemoryCardWrite.GetLastAffected();
 			byte[] packet = _Definitions.DefMemoryCardWrite.GetRecord();

@@ -276,16 +276,16 @@ namespace PelmeRia.Controllers.V9
                 return -1;
             else if(user2 == null)
                 return 1;
-            else if((string) user1.CardID == "" && (string) user2.CardID == "")
+            else if(user1.CardID == "" && user2.CardID == "")
                 return 0;                              
-            else if((string) user1.CardID == "") 
+            else if(user1.CardID == "") 
                 return -1;
-            else if((string) user2.CardID == "")
+            else if(user2.CardID == "")
                 return 1;            
             else
             {
-                UInt64 c1 = Convert.ToUInt64((string)user1.CardID) & CardMask;
-                UInt64 c2 = Convert.ToUInt64((string)user2.CardID) & CardMask;
+                UInt64 c1 = Convert.ToUInt64(user1.CardID) & CardMask;
+                UInt64 c2 = Convert.ToUInt64(user2.CardID) & CardMask;
 
                if (c2 > c1)
                 {
