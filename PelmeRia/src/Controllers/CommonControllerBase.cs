@@ -1,6 +1,5 @@
 using System;
 using Fentevo.FentevoLib.Logger;
-using TimeZone = System.TimeZoneInfo;
 
 namespace PelmeRia.Controllers
 {
@@ -66,7 +65,7 @@ namespace PelmeRia.Controllers
 
 		protected int TimeSetFrequency = 600;
 
-		protected TimeZone TimeZone = TimeZone.Local; 
+		protected TimeZoneInfo TimeZone = TimeZoneInfo.Local; 
 		// TimeZone to get/set clock on connected controller. To support daylight saving times, TimeZone must be set accordingly.
 		
         protected string HostName = "127.0.0.1";
@@ -101,7 +100,7 @@ namespace PelmeRia.Controllers
         /// Get initialization data from the database (or configuration file), Settings is a dictionay of key/value pairs
         /// </summary>
         /// <param name="settings"></param>
-        protected void Add_base(FentevoData settings, TimeZone timeZone)
+        protected void Add_base(FentevoData settings, TimeZoneInfo timeZone)
         {
             Log(Message.InMethod, "IN ", "Add_base", 10);
             
@@ -224,7 +223,7 @@ namespace PelmeRia.Controllers
         /// </summary>
         /// <param name="dateTime">The date time</param>
         /// <returns>The offset in minutes</returns>
-        public static int GetUTCOffset(TimeZone timeZone, DateTime dateTime)
+        public static int GetUTCOffset(TimeZoneInfo timeZone, DateTime dateTime)
         {
             // Always the zone's standard offset in minutes, whatever the date; daylight time comes
             // from GetDSTDelta, e.g. UTC+02:00 gives 120.
@@ -246,7 +245,7 @@ namespace PelmeRia.Controllers
         /// </summary>
         /// <param name="dateTime">The date time</param>
         /// <returns>The offset in minutes</returns>
-        public static int GetDSTDelta(TimeZone timeZone, DateTime dateTime)
+        public static int GetDSTDelta(TimeZoneInfo timeZone, DateTime dateTime)
         {
             // Zero when the date is outside daylight time; otherwise the delta of the first
             // adjustment rule, even if a later rule covers the date.
