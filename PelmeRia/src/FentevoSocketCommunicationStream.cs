@@ -123,9 +123,9 @@ namespace PelmeRia
 				catch (SocketException se)
 				{
 					logger.LogMessage(Message.CommunicationFailed, "Socket write failed. IP=" + hostname + ":" + port.ToString(), "", "Write");
-					// 10060 and 10057 are the Winsock codes for timed out and not connected. They
+					// The Winsock codes for timed out and not connected
 					// become a TimeoutException only on the last attempt.
-					if (se.ErrorCode == 10060 || se.ErrorCode == 10057)
+					if (se.ErrorCode == (int)SocketError.TimedOut || se.ErrorCode == (int)SocketError.NotConnected)
 					{
 						if (i >= retry)
 						{
@@ -164,7 +164,7 @@ namespace PelmeRia
 			catch (SocketException se)
 			{
 				logger.LogMessage(Message.CommunicationFailed, "Socket read failed. IP=" + hostname + ":" + port.ToString(), "", "Read");
-				if (se.ErrorCode == 10060 || se.ErrorCode == 10057)
+				if (se.ErrorCode == (int)SocketError.TimedOut || se.ErrorCode == (int)SocketError.NotConnected)
 				{
 					throw new TimeoutException();
 				}

@@ -1141,21 +1141,21 @@ namespace PelmeRia.Controllers.V7
 
 									switch (readerType)
 									{
-										case (ReaderType)0:
-										case (ReaderType)17:
+										case ReaderType.R1D:
+										case ReaderType.Direct:
 											_Definitions.DefSettings.SetValue(ref recv, settingString + "CardType", "7");
 											_Definitions.DefSettings.SetValue(ref recv, settingString + "Parameter", "0");
 											_Definitions.DefSettings.SetValue(ref recv, settingString + "Tag", "0");
 											break;
-										case (ReaderType)9:
+										case ReaderType.Keyboard:
 											_Definitions.DefSettings.SetValue(ref recv, settingString + "CardType", "7");
 											_Definitions.DefSettings.SetValue(ref recv, settingString + "Parameter", "1");
 											_Definitions.DefSettings.SetValue(ref recv, settingString + "Tag", "0");
 											break;
 										case ReaderType.Fentevo:
-										case (ReaderType)15:
-										case (ReaderType)20:
-										case (ReaderType)25:
+										case ReaderType.FS_300:
+										case ReaderType.RexF_reader:
+										case ReaderType.PopulusF_reader:
 											string invert = data.Get(settingString + "Invert", true);
 											if (string.IsNullOrEmpty(invert))
 												invert = "false";
@@ -1170,25 +1170,25 @@ namespace PelmeRia.Controllers.V7
 											_Definitions.DefSettings.SetValue(ref recv, settingString + "Parameter", "0");
 											_Definitions.DefSettings.SetValue(ref recv, settingString + "Tag", invertOption);
 											break;
-										case (ReaderType)18:
+										case ReaderType.Direct_C4:
 											_Definitions.DefSettings.SetValue(ref recv, settingString + "CardType", "4");
 											_Definitions.DefSettings.SetValue(ref recv, settingString + "Parameter", "0");
 											_Definitions.DefSettings.SetValue(ref recv, settingString + "Tag", "0");
 											break;
-										case (ReaderType)19:
+										case ReaderType.Protocol:
 											_Definitions.DefSettings.SetValue(ref recv, settingString + "CardType", "9");
 											_Definitions.DefSettings.SetValue(ref recv, settingString + "Parameter", "0");
 											_Definitions.DefSettings.SetValue(ref recv, settingString + "Tag", "0");
 											break;
-										case (ReaderType)21:
+										case ReaderType.Hid:
 											_Definitions.DefSettings.SetValue(ref recv, settingString + "CardType", "13");
 											_Definitions.DefSettings.SetValue(ref recv, settingString + "Parameter", "0");
 											_Definitions.DefSettings.SetValue(ref recv, settingString + "Tag", "0");
 											break;
-										case (ReaderType)22:
+										case ReaderType.Relay:
 										// These two reader types leave their card type bytes as
 										// they were read from the controller.
-										case (ReaderType)23:
+										case ReaderType.Lockart:
 											break;
 
 										default:
@@ -2349,14 +2349,14 @@ namespace PelmeRia.Controllers.V7
 			byte[] buffer = _Definitions.DefDisplayMemory.GetRecord();
 			// Records over 128 bytes are sent as two writes. The tail is written first and the
 			// first 128 bytes last.
-			if (buffer.Length > 128)// workaround because too big packets are not supported
+			if (buffer.Length > MAX_PACKET_LEN)// workaround because too big packets are not supported
 			{
-				byte[] buffer2 = new byte[buffer.Length - 128];
-				Array.Copy(buffer, 128, buffer2, 0, buffer.Length - 128);
-				MemoryWrite(FentevoV7Definitions.ADDRESS_DISPLAY + 128, buffer2);
+				byte[] buffer2 = new byte[buffer.Length - MAX_PACKET_LEN];
+				Array.Copy(buffer, MAX_PACKET_LEN, buffer2, 0, buffer.Length - MAX_PACKET_LEN);
+				MemoryWrite(FentevoV7Definitions.ADDRESS_DISPLAY + MAX_PACKET_LEN, buffer2);
 
-				buffer2 = new byte[128];
-				Array.Copy(buffer, 0, buffer2, 0, 128);
+				buffer2 = new byte[MAX_PACKET_LEN];
+				Array.Copy(buffer, 0, buffer2, 0, MAX_PACKET_LEN);
 				MemoryWrite(FentevoV7Definitions.ADDRESS_DISPLAY, buffer2);
             }
             else

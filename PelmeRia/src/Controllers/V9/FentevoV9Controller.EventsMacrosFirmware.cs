@@ -834,7 +834,7 @@ namespace PelmeRia.Controllers.V9
 
                     // When the type is still -127, the application settings are read first so that
                     // FirmwareFuses switches on a populated type.
-                    if ((int)this.connectedControllerType == -127)
+                    if (this.connectedControllerType == ControllerType.CONTROLLER_TYPE_UNKNOWN)
                     {
                         GetApplicationSettings(protocolReader, protocolReaderAddress);
                     }

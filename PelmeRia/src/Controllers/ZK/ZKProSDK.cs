@@ -1022,19 +1022,19 @@ namespace PelmeRia.Controllers.ZK
             switch (clearType)
             {
                 case ZKProSDKDefinitions.ClearDataFlags.AttendanceData:
-                    success = axCZKEM1.ClearData(_Address, 1);
+                    success = axCZKEM1.ClearData(_Address, (int)ZKProSDKDefinitions.ClearDataFlags.AttendanceData);
                     break;
 
                 case ZKProSDKDefinitions.ClearDataFlags.FingerPrintTemplates:
-                    success = axCZKEM1.ClearData(_Address, 2);
+                    success = axCZKEM1.ClearData(_Address, (int)ZKProSDKDefinitions.ClearDataFlags.FingerPrintTemplates);
                     break;
 
                 case ZKProSDKDefinitions.ClearDataFlags.OperationRecords:
-                    success = axCZKEM1.ClearData(_Address, 4);
+                    success = axCZKEM1.ClearData(_Address, (int)ZKProSDKDefinitions.ClearDataFlags.OperationRecords);
                     break;
 
                 case ZKProSDKDefinitions.ClearDataFlags.UserInfo:
-                    success = axCZKEM1.ClearData(_Address, 5);
+                    success = axCZKEM1.ClearData(_Address, (int)ZKProSDKDefinitions.ClearDataFlags.UserInfo);
                     break;
 
             }
