@@ -194,7 +194,7 @@ namespace PelmeRia
                         string s = "";
                         for (int i = 0; i < _length; i++)
                         {
-                            s += byteValue[i].ToString();
+                            s += (char)byteValue[i];
                         }
 
                         valRet = s;
@@ -281,8 +281,11 @@ namespace PelmeRia
                             }
 
                             // Shifting is the reverse of GetValue: the value is moved left by _shl
-                            // before it is masked in.
-                            b <<= _shl;
+                            // before it is masked in, or right when _shl is negative.
+                            if (_shl >= 0)
+                                b <<= _shl;
+                            else
+                                b >>= Math.Abs(_shl);
                             byteValue[0] = (byte)((byteValue[0] & ~_mask) | ( b & _mask));
                         }
                         break;
@@ -373,10 +376,11 @@ namespace PelmeRia
             }
             catch (System.Exception)
             {
-                // On a conversion error the value is skipped, only logged to the console, and the
-                // returned end position still moves past the field.
+                // A value that cannot be converted, or data that does not fit in the buffer, is
+                // refused, so the caller does not take the field as written.
                 di = absoluteOffset + retVal;
                 Console.WriteLine("FentevoByteTable : Error converting data : " + value);
+                throw new FentevoExceptionBadData("FentevoByteTable : Error converting data : " + value);
             }
             // Returns the absolute position just after the written field, which the table uses to
             // track how much of its buffer is filled.
@@ -636,16 +640,15 @@ namespace PelmeRia
             {
                 int bt = (i - f) * 8;
                 int d = 0;
-                if (s < bt)
+                if (bt < s)
                     d = s;
 
                 int c = count - readcount;
                 if ((c + d) >= 8)
                     c = 8 - d;
-                SetBits(ref data[i], d, c, value);
-                // The low bits of the value are used for each byte in turn, so the value is split
-                // from its low end.
-                value >>= c;
+                // As in GetBits, the first byte takes the high bits of the value, so the value is
+                // split from its high end.
+                SetBits(ref data[i], d, c, value >> (count - readcount - c));
                 lastBitCount = c;
                 readcount += c;
             }

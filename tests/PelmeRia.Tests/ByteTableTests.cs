@@ -44,5 +44,46 @@ namespace PelmeRia.Tests
             Assert.Equal(new byte[] { 0xA1, 7, 8 }, table.GetRecord(buffer));
             Assert.Equal("2", table.GetValueAsString(buffer, "Bits"));
         }
+
+        [Fact]
+        public void TextAndLeftShiftedBitsAreReadBackAsWritten()
+        {
+            var table = new FentevoByteTable();
+            table.Add("Text", new FentevoByteTableItem(0, "string", 3));
+            table.Add("Bits", new FentevoByteTableItem(3, "byte", 1, "00000011", -2));
+
+            table.NewRecord();
+            table.SetValue("Text", "abc");
+            table.SetValue("Bits", 0x0C);
+            byte[] record = table.GetRecord();
+
+            Assert.Equal(new byte[] { 0x61, 0x62, 0x63, 0x03 }, record);
+            Assert.Equal("abc", table.GetValue(record, "Text"));
+            Assert.Equal((byte)0x0C, table.GetValue(record, "Bits"));
+        }
+
+        [Fact]
+        public void ValueThatCannotBeWrittenIsRefused()
+        {
+            var table = new FentevoByteTable(4);
+            table.Add("Word", new FentevoByteTableItem(0, "word", 2));
+            table.Add("Data", new FentevoByteTableItem(2, "data", 2));
+
+            table.NewRecord();
+            Assert.Throws<FentevoExceptionBadData>(() => table.SetValue("Word", "ten"));
+            Assert.Throws<FentevoExceptionBadData>(() => table.SetValue("Data", new byte[] { 1, 2, 3 }));
+            Assert.Equal(0, table.GetLastAffected());
+        }
+
+        [Fact]
+        public void BitsSetAcrossTwoBytesFromAnOffsetAreReadBackByGetBits()
+        {
+            byte[] data = new byte[3];
+
+            FentevoByteTable.SetBits(ref data, 5, 6, 0x2D);
+
+            Assert.Equal(new byte[] { 0x05, 0xA0, 0x00 }, data);
+            Assert.Equal(0x2D, FentevoByteTable.GetBits(data, 5, 6));
+        }
     }
 }
