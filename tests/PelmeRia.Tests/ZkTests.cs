@@ -249,7 +249,7 @@ namespace PelmeRia.Tests
         [Theory]
         [InlineData("1234567", "1234567")]
         [InlineData("4002404491", "4002404491")]
-        [InlineData("-5", "2147483653")]
+        [InlineData("-292562805", "4002404491")]
         [InlineData("abc", "")]
         [InlineData("0", "")]
         public void CardNumbersAreSentAsTheTerminalReadsThem(string cardId, string expected)

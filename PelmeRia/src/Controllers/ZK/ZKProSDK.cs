@@ -622,7 +622,7 @@ namespace PelmeRia.Controllers.ZK
             pendingEvent.DSTDelta = GetDSTDelta(pendingEvent.Time);
 
 			// push to queue
-			unProcessedEventQueue.Add(pendingEvent);
+			lock (unProcessedEventQueue) unProcessedEventQueue.Add(pendingEvent);
 
             // Card, keys and finger count are reset, so the next event does not take on this
             // event's input.
@@ -1146,8 +1146,8 @@ namespace PelmeRia.Controllers.ZK
                 
                 // converting long to uint, keep in mind that uint supports only [0, 0xFFFFFFFF], signed 32-bit ints are [-0x80000000, 0x7FFFFFFF].
                 // CardNumber is interpreted by ZK terminal as an unsigned integer so cast from int to uint might sign fail
-                if (cardNumber < 0) cardNumber = Math.Abs(cardNumber) + 0x80000000; // <-- this is truly tricky - add 0x80000000 on top 
-                // and you will get an 'unsigned' 64 bit long where the +-INT values match the range from 0x80000000 to 0xFFFFFFFF
+                if (cardNumber < 0) cardNumber = (UInt32)cardNumber; // <-- the 32-bit two's-complement pattern, as OnHidNum reads it
+                // e.g. -292562805 becomes 4002404491, the value the terminal reports for that card
 
                 userIntervalsToSend = u.Intervals.Where(ui => ui.DoNotSend == false && ui.TimeInterval > 0).ToList();
 
@@ -1625,10 +1625,14 @@ namespace PelmeRia.Controllers.ZK
             }
 
             // Takes a snapshot of the queue and then empties it, so each event is returned only
-            // once. The queue is filled from SDK event callbacks without a lock.
-            FentevoEvent[] evts = unProcessedEventQueue.ToArray();
+            // once. The SDK event callbacks fill the queue under the same lock.
+            FentevoEvent[] evts;
+            lock (unProcessedEventQueue)
+            {
+                evts = unProcessedEventQueue.ToArray();
 
-            unProcessedEventQueue.Clear();
+                unProcessedEventQueue.Clear();
+            }
             return evts;
         }        
 
