@@ -96,12 +96,14 @@ namespace PelmeRia.Tests
             data.Add("TimeOpenFor", "2.5");
             data.Add("EnableUnicode", "true");
             data.Add("PathAfterReader", "true");
+            data.Add("TimeKeyManagerOpenFor", "3");
             Assert.Equal(FentevoOperationBase.STATUS_OK, Run(id, new FentevoOperationUpdateSettings(data, false)).Status);
 
             FentevoData settings = Settings(id);
             Assert.Equal("50", settings.Get("TimeOpenFor"));
             Assert.Equal("254", settings.Get("EnableUnicode"));
             Assert.Equal("1", settings.Get("PathAfterReader"));
+            Assert.Equal("60", settings.Get("TimeKeyManagerOpenFor"));
             Assert.Equal("17", settings.Get("Baud"));
         }
 
@@ -165,7 +167,8 @@ namespace PelmeRia.Tests
                 users.Add(user);
             }
             var holidays = new List<PelmeRiaHoliday> { new PelmeRiaHoliday(new DateTime(2025, 3, 14)) };
-            var op = new FentevoOperationSetData(1, users, new List<PelmeRiaOfflineCommand>(), intervals, new List<PelmeRiaAutomaticFunction>(),
+            // No automatic functions at all.
+            var op = new FentevoOperationSetData(1, users, new List<PelmeRiaOfflineCommand>(), intervals, null,
                 holidays, new List<PelmeRiaMacro>(), new List<PelmeRiaEventMacro>(), new List<string>());
             Assert.Equal(FentevoOperationBase.STATUS_OK, Run(id, op).Status);
 

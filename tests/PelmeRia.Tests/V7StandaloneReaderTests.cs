@@ -72,6 +72,19 @@ namespace PelmeRia.Tests
         }
 
         [Fact]
+        public void ReaderWithANonNumericComDelayIsAdded()
+        {
+            var data = new FentevoData();
+            data.Add("Transport", "Socket");
+            data.Add("Host", "127.0.0.1");
+            data.Add("Port", device.Port.ToString());
+            data.Add("Address", "2");
+            data.Add("ControllerType", "RFinger");
+            data.Add("ComDelay", "slow");
+            Assert.True(manager.HasController(manager.AddController(0, "StandaloneReader", data)));
+        }
+
+        [Fact]
         public void SavedTemplateIsReadBackAndDeleted()
         {
             byte[] template = Enumerable.Range(0, 1024).Select(i => (byte)(i * 7 + 0x81)).ToArray();

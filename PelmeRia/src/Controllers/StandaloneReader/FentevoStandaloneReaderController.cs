@@ -82,6 +82,7 @@ namespace PelmeRia.Controllers.StandaloneReader
         {
             Id = id;
             DeviceId = "c" + Id;
+            logger = MessageLogFactory.GetMessageLogger();
         }
 
         public byte GetDoorReader(int door)

@@ -1484,11 +1484,14 @@ namespace PelmeRia.Controllers.V7
 			// with group 0.
 			optimizer.NewUser();
 
-			foreach (PelmeRiaAutomaticFunction f in automaticFunctions)
+			if (automaticFunctions != null)
 			{
-				foreach (Tuple<int, int, int, int, int> t in f.Intervals)
+				foreach (PelmeRiaAutomaticFunction f in automaticFunctions)
 				{
-					optimizer.Add(f.Reader, t.Item1, t.Item2, t.Item3, t.Item4, t.Item5);
+					foreach (Tuple<int, int, int, int, int> t in f.Intervals)
+					{
+						optimizer.Add(f.Reader, t.Item1, t.Item2, t.Item3, t.Item4, t.Item5);
+					}
 				}
 			}
 			byte afGroupId = (byte)optimizer.GetUserGroupId();
@@ -1530,7 +1533,7 @@ namespace PelmeRia.Controllers.V7
                         // their function.
                         if (interval.IntervalFunction == s.Function
                             && interval.IntervalFunction == s.AlternativeFunction
-                            && !automaticFunctions.Any(f => f.Intervals.Contains(intervalId)))
+                            && (automaticFunctions == null || !automaticFunctions.Any(f => f.Intervals.Contains(intervalId))))
                         {
                             clone.IntervalFunction = 0;
                             rminteval.Add(new Tuple<int, int, int, int, int>(intervalId.Item1, intervalId.Item2, intervalId.Item3, 0, intervalId.Item5));

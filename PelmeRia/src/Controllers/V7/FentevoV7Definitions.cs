@@ -374,12 +374,12 @@ namespace PelmeRia.Controllers.V7
             string[] TimeKeywords = { "EnergyFor", "OpenIn", "OpenFor", "AlarmIn", "UnblockFor", "AlarmDelayLine", "LCDTime", "LastCard", "AlarmPulse", "InputDelay", "T11", "T12", "T13", "T14", "T15", "T16", "KeyManagerOpenIn", "KeyManagerOpenFor" };
             // i runs from 1 to 23. The word for slot i sits at 0x30 + (i - 1) * 2, so i = 1 is at
             // 0x30 and i = 3 ("TimeOpenFor") at 0x34. The name comes from the array while i is
-            // below its length (18), so slots 1 to 17 get names and slots 18 to 23 get "Time18" to
+            // within its length (18), so slots 1 to 18 get names and slots 19 to 23 get "Time19" to
             // "Time23".
             for (int i = 1; i < 24; i++)
             {
                 string key;
-                if (i < TimeKeywords.Length)
+                if (i <= TimeKeywords.Length)
                     key = TimeKeywords[i - 1];
                 else
                     key = i.ToString();
