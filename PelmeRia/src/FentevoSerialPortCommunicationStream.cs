@@ -156,11 +156,12 @@ namespace PelmeRia
             {
                 logger.LogMessage(Message.MSG_COMMUNICATION_SERIAL_PORT_ERROR, "Serial port write error ", e);
                 // Only the first failure retries, once, after closing the port so the retry
-                // reopens it; a second failure is logged and dropped.
+                // reopens it; a second failure is logged and thrown.
                 if (retry == 0)
                     doretry = true;
                 
                 this.Close();
+                if (!doretry) throw;
             }
 
             if (doretry == true)

@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using FTD2XX_NET;
 using PelmeRia;
 using PelmeRia.Controllers.StandaloneReader;
 using PelmeRia.Controllers.V7;
@@ -164,6 +168,33 @@ namespace PelmeRia.Tests
 
             Assert.Equal(card, events.Select(e => e.UserToken).SingleOrDefault());
             Assert.All(events, e => Assert.Equal("4/1/3", e.ControllerId + "/" + e.Reader + "/" + e.EventId));
+        }
+
+        [Fact]
+        public void UsbReadTakesWhatFitsAfterTheOffsetAndLeavesTheRestWaiting()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Environment.SetEnvironmentVariable(FTDI.DevicesSetting, "JAK00009=" + ((IPEndPoint)listener.LocalEndpoint).Port);
+            var settings = new FentevoData();
+            settings.Add("USBSerialNumber", "JAK00009");
+            using (var stream = new FentevoUSBCommunicationStream())
+            {
+                stream.Open(settings);
+                stream.Clear();
+                using (TcpClient device = listener.AcceptTcpClient())
+                {
+                    device.GetStream().Write(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12 }, 0, 12);
+                    Thread.Sleep(200);
+                    byte[] data = new byte[10];
+
+                    Assert.Equal(6, stream.Read(ref data, 4));
+                    Assert.Equal(new byte[] { 0, 0, 0, 0, 1, 2, 3, 4, 5, 6 }, data);
+                    Assert.Equal(6, stream.Read(ref data, 0));
+                    Assert.Equal(new byte[] { 7, 8, 9, 10, 11, 12 }, data.Take(6));
+                }
+            }
+            listener.Stop();
         }
     }
 }
