@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using System.Xml.Serialization;
 using Devices;
 using FentevoSDKV9;
 using PelmeRia.Manager;
@@ -70,6 +72,21 @@ namespace PelmeRia.Tests
             {
                 manager.Stop();
             }
+        }
+
+        [Fact]
+        public void ControllerReadFromXmlKeepsItsParameterElements()
+        {
+            var serializer = new XmlSerializer(typeof(PelmeRiaDiscoveryController));
+            var controller = new PelmeRiaDiscoveryController { Address = "5", Parameters = new FentevoData() };
+            controller.Parameters.Add("Host", "127.0.0.1");
+            controller.Parameters.Add("Port", "7313");
+            var xml = new StringWriter();
+            serializer.Serialize(xml, controller);
+
+            var read = (PelmeRiaDiscoveryController)serializer.Deserialize(new StringReader(xml.ToString()));
+
+            Assert.Equal("5 127.0.0.1 7313", read.Address + " " + read.Parameters.Get("Host") + " " + read.Parameters.Get("Port"));
         }
     }
 }

@@ -146,14 +146,19 @@ namespace PelmeRia.Tests
                 Assert.True(FentevoTibboDiscovery.resetTibboDeviceByMac(mac, from));
                 Assert.Equal(2, module.Restarts);
                 string newIp = null;
-                Assert.True(FentevoTibboDiscovery.changeIpOfTibboDeviceToDHCPByMac(mac, from, newIp));
+                Assert.True(FentevoTibboDiscovery.changeIpOfTibboDeviceToDHCPByMac(mac, from, ref newIp));
                 Assert.Equal(3, module.Restarts);
+                Assert.Equal("127.0.0.3", newIp);
 
                 string ip = null;
                 Assert.True(FentevoTibboDiscovery.getIpOfTibboDeviceByMac(mac, from, ref ip));
                 Assert.Equal("127.0.0.3", ip);
                 DiscoveredSpider read = FentevoTibboDiscovery.GetNetDeviceListByMac(mac).Single(d => d.ConnectedFromIP == from);
                 Assert.Equal("127.0.0.3 10006 255.255.255.0 127.0.0.4 420000 true", string.Join(" ", read.IPAddress, read.Port, read.NetMask, read.Gateway, read.NetTimeout, read.isDhcp));
+
+                // A port the module refuses fails the change, though the other settings are taken.
+                Assert.False(FentevoTibboDiscovery.changeSettingsOfTibboDeviceByMac(mac, "127.0.0.3", "70000", "255.255.255.0", "127.0.0.4", "7", false, from));
+                Assert.Equal("10006", FentevoTibboDiscovery.GetNetDeviceListByMac(mac).Single(d => d.ConnectedFromIP == from).Port);
             }
         }
     }

@@ -161,7 +161,8 @@ namespace PelmeRia.Manager
                 if (retValue == "A")
                 {
                     // The address is sent only after the DHCP mode is accepted; port, mask,
-                    // gateway and timeout are still sent if that step fails.
+                    // gateway and timeout are still sent if that step fails. The result is true
+                    // only when every one of them is accepted.
                     retValue = SendReceiveSingleUDP(isDHCP ? "SDH1" : "SDH0", networkIPAddress, macAddress);
                     if (retValue == "A")
                     {
@@ -170,24 +171,24 @@ namespace PelmeRia.Manager
                         { result = true; }
                     }
                     retValue = SendReceiveSingleUDP("SPN" + portNumber, networkIPAddress, macAddress);
-                    if (retValue == "A")
-                    { result = true; }
+                    if (retValue != "A")
+                    { result = false; }
                     retValue = SendReceiveSingleUDP("SNM" + netmask, networkIPAddress, macAddress);
-                    if (retValue == "A")
-                    { result = true; }
+                    if (retValue != "A")
+                    { result = false; }
                     retValue = SendReceiveSingleUDP("SGI" + gatewayIPAddress, networkIPAddress, macAddress);
-                    if (retValue == "A")
-                    { result = true; }
+                    if (retValue != "A")
+                    { result = false; }
                     retValue = SendReceiveSingleUDP("SCT" + connectionTimeout, networkIPAddress, macAddress);
-                    if (retValue == "A")
-                    { result = true; }
+                    if (retValue != "A")
+                    { result = false; }
                     // Pauses 2 s before "E" so the device has time after the earlier set commands.
                     Thread.Sleep(2000);
                     retValue = SendReceiveSingleUDP("E", networkIPAddress, macAddress);
-                    // Any answer but "D" to "E", including no answer, counts as success, so true
-                    // is returned when only "E" returned something else.
-                    if (retValue != "D")
-                    { result = true; }
+                    // Any answer but "D" to "E", including no answer, leaves the result as the set
+                    // commands made it; "D" makes it false.
+                    if (retValue == "D")
+                    { result = false; }
                 }
             }
             return result;
@@ -310,7 +311,7 @@ namespace PelmeRia.Manager
         }
 
         public static bool changeIpOfTibboDeviceToDHCPByMac(string macAddress, string networkIPAddress,
-                                                      string newTibboIpAddress)
+                                                      ref string newTibboIpAddress)
         {
             string returnValue = SendReceiveSingleUDP("W" + macAddress, networkIPAddress, macAddress);
             if (returnValue == "A")
@@ -353,7 +354,7 @@ namespace PelmeRia.Manager
                     if (returnValue == "A1")
                     {
                         returnValue = SendReceiveSingleUDP("GIP", networkIPAddress, macAddress);
-                        newTibboIpAddress = returnValue.Substring(1);
+                        newTibboIpAddress = returnValue.TrimStart('A');
                         return true;
                     }
                     SendReceiveSingleUDP("O", networkIPAddress, macAddress);
@@ -362,7 +363,7 @@ namespace PelmeRia.Manager
             return false;
         }
 
-        public static bool getNextAvailableIp(string networkIPAddress, string nextNetworkIpAddress)
+        public static bool getNextAvailableIp(string networkIPAddress, ref string nextNetworkIpAddress)
         {
             String[] splittedNetworkIP = networkIPAddress.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
             string ipAddressSegment = splittedNetworkIP[0] + "." + splittedNetworkIP[1] + "." + splittedNetworkIP[2] + ".";

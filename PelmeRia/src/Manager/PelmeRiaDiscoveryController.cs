@@ -78,15 +78,19 @@ namespace PelmeRia.Manager
 
         #region XML Serialization of Parameters
         /// <summary>
-        /// This property has only a getter and returns null when Parameters is unset, in which case
-        /// no parameter elements are written.
+        /// Returns null when Parameters is unset, in which case no parameter elements are written.
+        /// Reading parameter elements sets Parameters from them.
         /// </summary>
         [XmlElement("parameter")]
-        public List<FentevoDataItem> DataItems
+        public FentevoDataItem[] DataItems
         {
             get
             {
-                return (Parameters != null ? Parameters.ToDataItemList() : null);
+                return (Parameters != null ? Parameters.ToDataItemList().ToArray() : null);
+            }
+            set
+            {
+                Parameters = new FentevoData(new List<FentevoDataItem>(value));
             }
         }
         #endregion

@@ -919,13 +919,21 @@ namespace PelmeRia.Manager
                         }
                     };
 
-                    if (cl.Protocol == "V9")
+                    try
                     {
-                        result.Add(FindControllersV9(cl, progress, searchOnlyTerminals));
+                        if (cl.Protocol == "V9")
+                        {
+                            result.Add(FindControllersV9(cl, progress, searchOnlyTerminals));
+                        }
+                        else
+                        {
+                            result.Add(FindControllersV7(cl, progress, searchOnlyTerminals));
+                        }
                     }
-                    else
+                    catch (Exception ex)
                     {
-                        result.Add(FindControllersV7(cl, progress, searchOnlyTerminals));
+                        // A line whose search fails gives no controllers; the other lines go on.
+                        logger.LogMessage(m.XPelmeRiaManager.Msg2002, "FindControllers Exception ", "commLine = " + commLineKey, "FindControllers", ex, -1);
                     }
                 });
                 thread.IsBackground = true;
@@ -943,8 +951,7 @@ namespace PelmeRia.Manager
                 progressCallback(oProgress);
             }
 
-            // Events are switched back on only after every discovery thread has finished. An
-            // exception escaping a thread is not caught here.
+            // Events are switched back on only after every discovery thread has finished.
             StartGetEvents();
 
             var controllers = result.SelectMany(c => c).ToList();
