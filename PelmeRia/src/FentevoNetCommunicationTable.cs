@@ -378,7 +378,6 @@ namespace PelmeRia
             {
                 // A value that cannot be converted, or data that does not fit in the buffer, is
                 // refused, so the caller does not take the field as written.
-                di = absoluteOffset + retVal;
                 Console.WriteLine("FentevoByteTable : Error converting data : " + value);
                 throw new FentevoExceptionBadData("FentevoByteTable : Error converting data : " + value);
             }

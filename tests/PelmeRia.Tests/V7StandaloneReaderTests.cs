@@ -20,14 +20,19 @@ namespace PelmeRia.Tests
         public V7StandaloneReaderTests()
         {
             manager.Start();
+            id = manager.AddController(0, "StandaloneReader", Line("1", "ComCommunicationTimeout", "100"));
+        }
+
+        private FentevoData Line(string address, string setting, string value)
+        {
             var data = new FentevoData();
             data.Add("Transport", "Socket");
             data.Add("Host", "127.0.0.1");
             data.Add("Port", device.Port.ToString());
-            data.Add("Address", "1");
+            data.Add("Address", address);
             data.Add("ControllerType", "RFinger");
-            data.Add("ComCommunicationTimeout", "100");
-            id = manager.AddController(0, "StandaloneReader", data);
+            data.Add(setting, value);
+            return data;
         }
 
         public void Dispose()
@@ -74,14 +79,7 @@ namespace PelmeRia.Tests
         [Fact]
         public void ReaderWithANonNumericComDelayIsAdded()
         {
-            var data = new FentevoData();
-            data.Add("Transport", "Socket");
-            data.Add("Host", "127.0.0.1");
-            data.Add("Port", device.Port.ToString());
-            data.Add("Address", "2");
-            data.Add("ControllerType", "RFinger");
-            data.Add("ComDelay", "slow");
-            Assert.True(manager.HasController(manager.AddController(0, "StandaloneReader", data)));
+            Assert.True(manager.HasController(manager.AddController(0, "StandaloneReader", Line("2", "ComDelay", "slow"))));
         }
 
         [Fact]
