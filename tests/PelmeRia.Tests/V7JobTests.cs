@@ -183,6 +183,36 @@ namespace PelmeRia.Tests
         }
 
         [Fact]
+        public void WriteDataWritesTheMemoryAndAWriteThatIsNotAnsweredFailsTheJob()
+        {
+            int id = manager.AddController(0, "V7", Line("Socket"));
+            byte[] data = Enumerable.Range(0, 300).Select(i => (byte)i).ToArray();
+            Assert.Equal(FentevoOperationBase.STATUS_OK, Run(id, new FentevoOperationWriteData(data, 0x40000)).Status);
+            Assert.Equal(data, device.Read(0x40000, data.Length));
+
+            int silent = manager.AddController(0, "V7", Line("Socket", 2));
+            Assert.Equal(FentevoOperationBase.STATUS_ERROR, Run(silent, new FentevoOperationWriteData(data, 0x40000)).Status);
+        }
+
+        [Fact]
+        public void FirmwareUploadIsWrittenAndFailsWhenTheControllerStopsAnsweringHalfway()
+        {
+            int id = manager.AddController(0, "V7", Line("Socket"));
+            byte[] firmware = Enumerable.Range(0, 0x10000).Select(i => (byte)(i % 251)).ToArray();
+            byte[] small = firmware.Take(300).ToArray();
+            Assert.Equal(FentevoOperationBase.STATUS_OK, Run(id, new FentevoOperationUploadFirmware(small)).Status);
+            Assert.Equal(small, device.Read(0x70000, small.Length));
+
+            var upload = new FentevoOperationUploadFirmware(firmware);
+            Assert.True(manager.AddOperation(id, upload));
+            // Once the fifth packet is in, the controller moves to address 9 and no longer answers address 1.
+            Assert.True(SpinWait.SpinUntil(() => device.Read(0x70200, 1)[0] == firmware[0x200], 10000));
+            device.Write(SETTINGS + 8, new byte[] { 9 });
+            Assert.True(upload.Wait(60000));
+            Assert.Equal(FentevoOperationBase.STATUS_ERROR, upload.Status);
+        }
+
+        [Fact]
         public void FindCardLocatesTheUsersToChange()
         {
             int id = manager.AddController(0, "V7", Line("Socket"));

@@ -47,14 +47,20 @@ namespace PelmeRia.Tests
             stand.Manager.RemoveController(id);
         }
 
-        [Fact]
-        public void UploadFileToATableTheControllerRefusesFailsWithoutACallback()
+        [Theory]
+        [InlineData("file", (SDKV9TableM)165)]
+        [InlineData("data", SDKV9TableM.EEPROM)]
+        [InlineData("firmware", SDKV9TableM.MAC)]
+        public void UploadToATableTheControllerRefusesFailsWithoutACallback(string upload, SDKV9TableM refused)
         {
             SDKV9Device device;
             int id = stand.Add(out device);
-            device.Refused.Add((SDKV9TableM)165);
+            device.Refused.Add(refused);
+            FentevoOperationBase operation = upload == "file" ? new FentevoOperationUploadFile(new byte[10], 165)
+                : upload == "data" ? (FentevoOperationBase)new FentevoOperationWriteData(new byte[10], 100)
+                : new FentevoOperationUploadFirmware(new byte[8192]);
 
-            var op = stand.Run(id, new FentevoOperationUploadFile(new byte[10], 165));
+            var op = stand.Run(id, operation);
 
             Assert.Equal(FentevoOperationBase.STATUS_ERROR, op.Status);
             stand.Manager.RemoveController(id);

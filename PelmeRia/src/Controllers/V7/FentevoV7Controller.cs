@@ -3157,7 +3157,7 @@ namespace PelmeRia.Controllers.V7
 				}
 
 				// Activation is sent only after every packet has been written. On any exception it
-				// is not sent, and the error goes to the callback instead of the caller.
+				// is not sent, and the error goes to the callback, or to the caller when there is none.
 				ClearTable(FentevoV7Definitions.TABLE_ACTIVATE_FIRMWARE);
 
 				if (callbackOnOperationProgress != null)
@@ -3181,6 +3181,7 @@ namespace PelmeRia.Controllers.V7
 					o.SystemMessage = exc.Message;
 					callbackOnOperationProgress(o);
 				}
+				else throw;
 			}
 		}
 		#endregion // Firmware upload
@@ -3255,6 +3256,7 @@ namespace PelmeRia.Controllers.V7
 					progress.SystemMessage = e.Message;
 					callbackOnOperationProgress(progress);
 				}
+				else throw;
 			}
 		}
 

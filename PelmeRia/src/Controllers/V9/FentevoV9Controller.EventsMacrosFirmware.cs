@@ -887,8 +887,8 @@ namespace PelmeRia.Controllers.V9
                 }
                 catch (Exception e)
                 {
-                    // Upload errors are reported through the log and the callback, not rethrown,
-                    // so the caller sees the failure only through ExitCode -1.
+                    // Upload errors are reported through the log and the callback; without a
+                    // callback they are rethrown.
                     Log(LogMessageType.ControllerCommunicationError, "Error uploading firmware: " + e.Message + "\n" + e.InnerException, "FirmwareUpload", "", LogEventParserLevel.Event, null);
                     if (callbackOnOperationProgress != null)
                     {
@@ -901,6 +901,7 @@ namespace PelmeRia.Controllers.V9
                         callbackOnOperationProgress(p);
 
                     }
+                    else throw;
                 }
                 finally
                 {

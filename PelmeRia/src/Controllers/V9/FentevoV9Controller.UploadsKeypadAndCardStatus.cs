@@ -109,7 +109,7 @@ namespace PelmeRia.Controllers.V9 {
 
         } catch(Exception e) {
 
-          // Errors are reported only through the callback; without a callback they are swallowed.
+          // Errors are reported through the callback; without a callback they are rethrown.
           if(callbackOnOperationProgress != null) {
 
             operationProgress.ProgressMessages.Add("MEMORY_WRITE_ERROR");
@@ -117,7 +117,8 @@ namespace PelmeRia.Controllers.V9 {
             operationProgress.ExitCode = -1;
             operationProgress.SystemMessage = e.Message;
             callbackOnOperationProgress(operationProgress);
-          }
+          } else
+            throw;
         }
       } catch {
         throw;
